@@ -173,7 +173,7 @@ namespace Taldaria.Misc
             }
         }
 
-        public void Info(String fmt, Object[] values)
+        public void Info(String fmt, params Object[] values)
         {
             Log(Level.INFO, fmt, values);
         }
@@ -183,7 +183,7 @@ namespace Taldaria.Misc
             Log(Level.INFO, value);
         }
 
-        public void Warn(String fmt, Object[] values)
+        public void Warn(String fmt, params Object[] values)
         {
             Log(Level.WARN, fmt, values);
         }
@@ -193,7 +193,7 @@ namespace Taldaria.Misc
             Log(Level.WARN, value);
         }
 
-        public void Error(String fmt, Object[] values)
+        public void Error(String fmt, params Object[] values)
         {
             Log(Level.ERROR, fmt, values);
         }
@@ -203,7 +203,7 @@ namespace Taldaria.Misc
             Log(Level.ERROR, value);
         }
 
-        public void Debug(String fmt, Object[] values)
+        public void Debug(String fmt, params Object[] values)
         {
             Log(Level.DEBUG, fmt, values);
         }

@@ -28,7 +28,7 @@ namespace Taldaria.Misc
             }
         }
 
-		public static void Log (string msg,object[] para)
+		public static void Log (string msg,params object[] para)
 		{
             if (LOG == null) return;
 			LOG.Error (msg,para);

@@ -6,7 +6,6 @@ using Taldaria.Comm;
 using Taldaria.Misc;
 using Taldaria.CustControls;
 using Taldaria.Client;
-using Taldaria.Gui.MiscForm;
 using Taldaria.Gui;
 using Taldaria.Comm.Event;
 

@@ -349,6 +349,7 @@ partial class FormMain {
         this.tabControl1.Name = "tabControl1";
         this.tabControl1.Size = new Size(601, 404);
         this.tabControl1.TabIndex = 0;
+        this.tabControl1.ControlRemoved += new ControlEventHandler(this.page_remove);
         // 
         // panel2
         // 

@@ -345,7 +345,7 @@ public partial class FormMain : Form {
     }
 
     private void menu_helpcnt_click(object sender, EventArgs e) {
-        string helpfile=CtrlUtils.getExecPath()+"\\zalredor.chm";
+        string helpfile=ConfigFile.getEntryPath()+"\\zalredor.chm";
         Help.ShowHelp(null, helpfile);
     }
     

@@ -18,7 +18,7 @@ namespace wmclient {
                 Application.SetCompatibleTextRenderingDefault(false);
 
                 //creat log
-                Exp.LOG = new TinyLog("client", Level.Info);
+                Exp.LOG = new TinyLog("client", Level.INFO);
                 //load config
                 ClientConfig.DEFAULT.init();
 

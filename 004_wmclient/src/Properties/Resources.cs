@@ -1,0 +1,14 @@
+using System.Drawing;
+using System.Resources;
+
+namespace wmclient.Properties
+{
+    // SKELETON: to be written with Resources.resx (issue 4).
+    internal class Resources
+    {
+        private static ResourceManager _rm = new ResourceManager("wmclient.Properties.Resources", typeof(Resources).Assembly);
+        internal static ResourceManager ResourceManager { get { return _rm; } }
+        internal static Bitmap stream { get { return (Bitmap)_rm.GetObject("stream"); } }
+        internal static Bitmap menu { get { return (Bitmap)_rm.GetObject("menu"); } }
+    }
+}
