@@ -1,23 +1,95 @@
 using System;
-using System.Data;
 using System.IO;
-using System.Windows.Forms;
-using Taldaria.Client;
+using System.Text;
 using Taldaria.Misc;
 using Taldaria.Device;
 
 namespace wmclient
 {
-    // SKELETON: to be written.
+    /// <summary>
+    /// 客户端配置：exe 旁的 wmclient.xml（环境变量 WMCLIENT_CONFIG 可改路径），
+    /// 以及由配置得到的来电设备、收款窗口和打印机。
+    /// </summary>
     public class ClientConfig : ConfigFile
     {
+        public const string ENV_CONFIG = "WMCLIENT_CONFIG";
         public static readonly ClientConfig DEFAULT = new ClientConfig();
-        public void init() { throw new NotImplementedException(); }
-        public void Dispose() { throw new NotImplementedException(); }
-        public CallDev CallDev { get { throw new NotImplementedException(); } }
-        public FormPos POS { get { throw new NotImplementedException(); } }
-        public string getPrtType() { throw new NotImplementedException(); }
-        public StreamWriter getTextPrt() { throw new NotImplementedException(); }
-        public GraphPrint getGraphPrt() { throw new NotImplementedException(); }
+
+        private FormPos _pos;
+
+        public void init()
+        {
+            string file = Environment.GetEnvironmentVariable(ENV_CONFIG);
+            if (String.IsNullOrEmpty(file))
+                file = Path.Combine(getEntryPath(), "wmclient.xml");
+            FileName = file;
+            Load();
+
+            if (getConfig("device.name").Length > 0)
+            {
+                try
+                {
+                    CallDevMng.DEFAULT.CurrCallingLoc = getConfig("device.location");
+                    if (CallDev != null)
+                        CallDev.Bound = true;
+                }
+                catch (Exception)
+                {
+                    // 设备打不开时照常启动，可在“来电设备”中重新绑定
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            Save();
+            foreach (CallDev dev in CallDevMng.DEFAULT.BoundDevs)
+                dev.Bound = false;
+        }
+
+        /// <summary>
+        /// 配置的设备，没有配置或找不到时取第一个
+        /// </summary>
+        public CallDev CallDev
+        {
+            get
+            {
+                CallDevMng mng = CallDevMng.DEFAULT;
+                CallDev dev = mng.getDevice(getConfig("device.name"));
+                if (dev == null && mng.Devices.Count > 0)
+                    dev = mng.Devices[0];
+                return dev;
+            }
+        }
+
+        public FormPos POS
+        {
+            get
+            {
+                if (_pos == null || _pos.IsDisposed)
+                    _pos = new FormPos();
+                return _pos;
+            }
+        }
+
+        /// <summary>
+        /// "char"、"graph" 或空串
+        /// </summary>
+        public string getPrtType()
+        {
+            return getConfig("printer.type");
+        }
+
+        public StreamWriter getTextPrt()
+        {
+            return new StreamWriter(new PortStream(getConfig("printer.port")), new UTF8Encoding(false));
+        }
+
+        public GraphPrint getGraphPrt()
+        {
+            GraphPrint gp = new GraphPrint();
+            gp.PrinterSettings.PrinterName = getConfig("printer.name");
+            return gp;
+        }
     }
 }

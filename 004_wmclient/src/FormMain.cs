@@ -60,9 +60,10 @@ public partial class FormMain : Form {
 
     private void Form1_Load(object sender, EventArgs e) {
         if(ClientConfig.DEFAULT.getConfig("server.keepalive").Equals("true")) {
-		    // The thread is created as a foreground thread, so it keeps running until
-		    // Form1_FormClosed aborts it.
+		    // A background thread, so a failed logout (which skips the abort in
+		    // Form1_FormClosed) cannot keep the process alive after the window closes.
 		    _threadPing=new Thread(new ThreadStart(this.tm1_Tick));
+		    _threadPing.IsBackground=true;
 		    _threadPing.Start();
         }
     }

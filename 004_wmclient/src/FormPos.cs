@@ -213,6 +213,7 @@ namespace wmclient
 
         private void btnSetup_Click(object sender, EventArgs e)
         {
+            FormPrtFormat.PrtSetup("in_order");
         }
 
         private void btnOkPrt_Click(object sender, EventArgs e)

@@ -588,9 +588,9 @@ namespace wmclient
 
         	if (colName.Equals("btncol"))
         	{
-	        	// Removing the grid row also removes it from the bound detail source, so the sum
-	        	// below no longer includes it.
-	        	_gridDetail.InnerGrid.Rows.RemoveAt(arg.RowIndex);
+	        	// Removed through the bound detail source (Mono's grid leaves the data row when only
+	        	// the grid row is removed), so the sum below no longer includes it.
+	        	_srcDetail.RemoveAt(arg.RowIndex);
 	        	refreshSum();
         	}
 		}

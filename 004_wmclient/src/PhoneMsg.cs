@@ -1,15 +1,11 @@
-using System;
-using System.Data;
-using System.IO;
-using System.Windows.Forms;
-using Taldaria.Client;
 using Taldaria.Misc;
-using Taldaria.Device;
 
 namespace wmclient
 {
-    // SKELETON: to be written.
-    public class PhoneMsg 
+    /// <summary>
+    /// 来电设备的属性变化，经 XHMsgQueue 送到界面线程
+    /// </summary>
+    public class PhoneMsg
     {
         public PropChangeArgs _args;
     }

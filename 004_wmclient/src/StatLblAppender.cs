@@ -1,17 +1,29 @@
 using System;
-using System.Data;
-using System.IO;
 using System.Windows.Forms;
-using Taldaria.Client;
 using Taldaria.Misc;
-using Taldaria.Device;
 
 namespace wmclient
 {
-    // SKELETON: to be written.
+    /// <summary>
+    /// 把日志显示在状态栏上；其它线程的日志转到界面线程显示。
+    /// </summary>
     public class StatLblAppender : Appender
     {
-        public StatLblAppender(Level level, ToolStripStatusLabel lbl) { }
-        public override void Append(Level level, string value) { throw new NotImplementedException(); }
+        private ToolStripStatusLabel _lbl;
+
+        public StatLblAppender(Level level, ToolStripStatusLabel lbl) : base(level)
+        {
+            _lbl = lbl;
+        }
+
+        public override void Append(Level level, string value)
+        {
+            if (level < AppLevel) return;
+            ToolStrip owner = _lbl.Owner;
+            if (owner != null && owner.IsHandleCreated && owner.InvokeRequired)
+                owner.BeginInvoke(new MethodInvoker(delegate { _lbl.Text = value; }));
+            else
+                _lbl.Text = value;
+        }
     }
 }

@@ -3,7 +3,9 @@ using System.Resources;
 
 namespace wmclient.Properties
 {
-    // SKELETON: to be written with Resources.resx (issue 4).
+    /// <summary>
+    /// Resources.resx 中的图片
+    /// </summary>
     internal class Resources
     {
         private static ResourceManager _rm = new ResourceManager("wmclient.Properties.Resources", typeof(Resources).Assembly);

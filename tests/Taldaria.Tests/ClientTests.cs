@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Taldaria.Client;
+using Taldaria.CustControls.KRBTabControl;
+using Taldaria.Misc;
+using wmclient;
+using Xunit;
+
+namespace Taldaria.Tests
+{
+    /// <summary>
+    /// The client shell (jobs 1, 15, 16) against the server on 127.0.0.1:9300 and an X display.
+    /// </summary>
+    public class ClientTests
+    {
+        static bool _started;
+
+        // A private copy of the shipped settings, keepalive off so no ping thread outlives a test.
+        static void Start()
+        {
+            if (_started) return;
+            string cfg = Path.Combine(Path.GetTempPath(), "wmclient-test.xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wmclient.xml"), cfg, true);
+            Environment.SetEnvironmentVariable(ClientConfig.ENV_CONFIG, cfg);
+            ClientConfig.DEFAULT.init();
+            ClientConfig.DEFAULT.setConfig("server.keepalive", "false");
+            if (Exp.LOG == null) Exp.LOG = new TinyLog("test");
+            new FormLogin().Login("admin", "admin");
+            ClientCtx.DEFAULT.SysDataSet.Tables.Clear();
+            RunInit();
+            _started = true;
+        }
+
+        static void RunInit()
+        {
+            Type prog = typeof(FormMain).Assembly.GetType("wmclient.Program");
+            prog.GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        static KRBTabControl Tabs(FormMain f)
+        {
+            return (KRBTabControl)typeof(FormMain).GetField("tabControl1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+        }
+
+        // Closes whatever modal window (message box, FormCall) opens while act runs; returns their titles.
+        static List<string> ClosingDialogs(Action act)
+        {
+            List<string> titles = new List<string>();
+            using (System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer())
+            {
+                tm.Interval = 300;
+                tm.Tick += delegate
+                {
+                    List<Form> open = new List<Form>();
+                    foreach (Form d in Application.OpenForms) open.Add(d);
+                    foreach (Form d in open)
+                        if (d.Modal) { titles.Add(d.Text); d.Close(); }
+                };
+                tm.Start();
+                act();
+            }
+            return titles;
+        }
+
+        [Fact]
+        public void Login_RefusesWrongPassword_AcceptsAdmin()
+        {
+            Start();
+            Exp e = Assert.Throws<Exp>(() => new FormLogin().Login("admin", "wrong"));
+            Assert.Equal("用户名或密码错误", e.Message);
+            new FormLogin().Login("admin", "admin");
+            Assert.NotNull(ClientCtx.DEFAULT.CliComm);
+        }
+
+        [Fact]
+        public void Init_FillsSysDataSetAndSysInfo()
+        {
+            Start();
+            ClientCtx.DEFAULT.SysDataSet.Tables.Clear();
+            RunInit();
+            Assert.NotNull(ClientCtx.DEFAULT.SysDataSet.Tables["called"]);
+            Assert.NotNull(ClientCtx.DEFAULT.SysDataSet.Tables["sys_selection"]);
+            Assert.Equal("admin", ClientCtx.DEFAULT.PropSysInfo["user_login"]);
+            Assert.Equal("系统管理员", ClientCtx.DEFAULT.PropSysInfo["user_name"]);
+        }
+
+        [Fact]
+        public void ShowTranForm_AddsSelectedPage()
+        {
+            Start();
+            using (FormMain f = new FormMain())
+            {
+                TrForm0 frm = null;
+                List<string> boxes = ClosingDialogs(() => frm = f.showTranForm("unit", new TrForm2()));
+                Assert.Empty(boxes);
+                Assert.Equal("unit", frm.TranCode);
+                Assert.Same(frm.Parent, Tabs(f).SelectedTab);
+            }
+        }
+
+        [Fact]
+        public void InitShow_SavedAndHonoured()
+        {
+            Start();
+            ClientConfig.DEFAULT.setConfig("init.show", "true");
+            using (FormMain f = new FormMain())
+            {
+                TabPageEx page = (TabPageEx)Tabs(f).TabPages[0];
+                Assert.Equal("初始化", page.Text);
+                CheckBox chk = (CheckBox)typeof(TrFormInit).GetField("_chkNoNext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page.Controls[0]);
+                chk.Checked = true;
+            }
+            ClientConfig.DEFAULT.Dispose();
+            ClientConfig.DEFAULT.init();
+            ClientConfig.DEFAULT.setConfig("server.keepalive", "false");
+            Assert.Equal("false", ClientConfig.DEFAULT.getConfig("init.show"));
+            using (FormMain f = new FormMain())
+                Assert.Equal(0, Tabs(f).TabPages.Count);
+            ClientConfig.DEFAULT.setConfig("init.show", "true");
+        }
+
+        [Fact]
+        public void CallFromOtherThread_ReachesHistoryThroughWndProc()
+        {
+            Start();
+            string phone = "139" + DateTime.Now.ToString("HHmmssff");
+            DataTable called = ClientCtx.DEFAULT.SysDataSet.Tables["called"];
+            using (FormMain f = new FormMain())
+            {
+                List<string> shown = ClosingDialogs(() =>
+                {
+                    Thread t = new Thread(() => f.procCallNum1(null, new PropChangeArgs(Taldaria.Device.CallDev.PROP_CALL_NUM, "", phone)));
+                    t.Start();
+                    t.Join();
+                    DateTime end = DateTime.Now.AddSeconds(10);
+                    while (DateTime.Now < end && (called.Rows.Count == 0 || (string)called.Rows[0]["phone_num"] != phone))
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                });
+                Assert.Equal(phone, (string)called.Rows[0]["phone_num"]);
+                Assert.NotEmpty(shown);
+            }
+        }
+    }
+}

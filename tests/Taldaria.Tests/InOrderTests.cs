@@ -1,0 +1,418 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Taldaria.Client;
+using Taldaria.Comm;
+using Taldaria.Misc;
+using wmclient;
+using Xunit;
+
+namespace Taldaria.Tests
+{
+    /// <summary>
+    /// In-store orders (GAPS job 8): OrderInForm's save, checkout through FormPos, void, receipts
+    /// through TextPrint and the char printer, against the running server (WMSERVER_PORT, default
+    /// 9300), on $DISPLAY. Modal dialogs are driven by a WinForms timer inside their loop.
+    /// </summary>
+    public class InOrderTests : IDisposable
+    {
+        static readonly string RUN = (DateTime.Now.Ticks / 10000 % 100000000).ToString("00000000");
+        static bool _seeded;
+        // Two food types; FOOD_C takes no discount.
+        static readonly string FOOD_A = "IA" + RUN, FOOD_B = "IB" + RUN, FOOD_C = "IC" + RUN;
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "iotest-" + Guid.NewGuid().ToString("N"));
+
+        public InOrderTests()
+        {
+            Directory.CreateDirectory(_dir);
+            string cfg = Path.Combine(_dir, "wmclient.xml");
+            File.WriteAllText(cfg, "<?xml version=\"1.0\" encoding=\"utf-8\"?><config>" +
+                "<server addr=\"127.0.0.1\" port=\"" + Port + "\" keepalive=\"false\" /><init show=\"false\" />" +
+                "<device name=\"\" location=\"\" /><printer type=\"\" port=\"\" name=\"\" /></config>");
+            Environment.SetEnvironmentVariable("WMCLIENT_CONFIG", cfg);
+            ClientConfig.DEFAULT.init();
+
+            ClientCtx.DEFAULT.CliComm = new ClientComm("127.0.0.1", Port);
+            TrPackage req = new TrPackage("login", CommConst.FUN_CUSTOM_LOGIN);
+            req.addObject("user", "admin");
+            req.addObject("password", SecurityFuns.getMd5Hash("admin"));
+            Call(req);
+            if (!_seeded)
+            {
+                Save("unit", "unit", "unit_code", "IU" + RUN, "unit_name", "份");
+                Save("food_type", "food_type", "type_code", "IT1" + RUN, "type_name", "主食" + RUN);
+                Save("food_type", "food_type", "type_code", "IT2" + RUN, "type_name", "酒水" + RUN);
+                Save("menu", "menu_item", "item_code", FOOD_A, "item_name", "米饭" + RUN, "item_type", "IT1" + RUN,
+                    "unit", "IU" + RUN, "price", 20m, "disc_flag", 1);
+                Save("menu", "menu_item", "item_code", FOOD_B, "item_name", "面条" + RUN, "item_type", "IT1" + RUN,
+                    "unit", "IU" + RUN, "price", 30m, "disc_flag", 1);
+                Save("menu", "menu_item", "item_code", FOOD_C, "item_name", "啤酒" + RUN, "item_type", "IT2" + RUN,
+                    "unit", "IU" + RUN, "price", 10m, "disc_flag", 0);
+                _seeded = true;
+            }
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_dir, true);
+        }
+
+        static int Port
+        {
+            get
+            {
+                string p = Environment.GetEnvironmentVariable("WMSERVER_PORT");
+                return String.IsNullOrEmpty(p) ? 9300 : int.Parse(p);
+            }
+        }
+
+        static TrPackage Call(TrPackage req)
+        {
+            return ClientCtx.DEFAULT.CliComm.callTran(req);
+        }
+
+        static void Save(string tran, string table, params object[] kv)
+        {
+            TrPackage fmt = new TrPackage("system", "get_tran");
+            fmt.addObject("$tran_code", tran);
+            DataTable tb = ((DataSet)Call(fmt).getObject("$tran_cnt")).Tables[table].Clone();
+            DataRow row = tb.NewRow();
+            for (int i = 0; i < kv.Length; i += 2)
+                row[(string)kv[i]] = kv[i + 1];
+            tb.Rows.Add(row);
+            TrPackage req = new TrPackage(tran, "insert");
+            req.TranDataSet.Tables.Add(tb);
+            Call(req);
+        }
+
+        // Runs body on its own UI thread; a stuck dialog fails the test instead of hanging it.
+        static void RunUi(Action body)
+        {
+            Exception err = null;
+            Thread t = new Thread(() =>
+            {
+                try { body(); }
+                catch (Exception e) { err = e; }
+            });
+            t.IsBackground = true;
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            Assert.True(t.Join(90000), "界面线程超时");
+            if (err != null) ExceptionDispatchInfo.Capture(err).Throw();
+        }
+
+        // When a T opens, runs act on it inside its modal loop; another dialog left open is
+        // recorded and closed.
+        static void OnDialog<T>(Action<T> act, List<string> errors) where T : Form
+        {
+            System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer();
+            tm.Interval = 300;
+            int ticks = 0;
+            tm.Tick += (s, e) =>
+            {
+                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                if (f != null || ++ticks > 60)
+                {
+                    tm.Stop();
+                    tm.Dispose();
+                }
+                if (f != null)
+                {
+                    try { act(f); }
+                    catch (Exception ex) { errors.Add(ex.ToString()); f.Close(); }
+                }
+                else if (ticks > 60)
+                {
+                    foreach (Form o in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList())
+                    {
+                        errors.Add("意外的窗口：" + o.Text);
+                        o.Close();
+                    }
+                }
+            };
+            tm.Start();
+        }
+
+        static Button Btn(Control parent, string text)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button && c.Text == text) return (Button)c;
+                Button r = Btn(c, text);
+                if (r != null) return r;
+            }
+            return null;
+        }
+
+        static TrFormOrderIn OpenOrderIn(Form host)
+        {
+            TrPackage req = new TrPackage("system", "get_tran");
+            req.addObject("$tran_code", "in_order");
+            TrPackage rsp = Call(req);
+            TrFormOrderIn frm = new TrFormOrderIn();
+            frm.MainForm = host;
+            host.Controls.Add(frm);
+            frm.Init((DataSet)rsp.getObject("$tran_cnt"), (DataSet)rsp.getObject("$tran_fmt"));
+            frm.Dock = DockStyle.Fill;
+            frm.ShowForm();
+            return frm;
+        }
+
+        static DataRow Menu(string code, decimal qty)
+        {
+            DataTable tb = ClientCtx.DEFAULT.CliComm.queryAny("menu_item",
+                "select *, 1.0 as quantity, '' as remark from menu_item order by item_code");
+            DataRow row = tb.Select("item_code = '" + code + "'")[0];
+            row["quantity"] = qty;
+            return row;
+        }
+
+        static DataRow Current(TrFormOrderIn frm)
+        {
+            return ((DataRowView)frm.BindingSrcs[frm.MainTable].Current).Row;
+        }
+
+        // Through 新增: 2 x A (20), B (30), C (10, no discount), a fourth line added and removed.
+        static void NewOrder(TrFormOrderIn frm, List<string> errors)
+        {
+            OnDialog<OrderInForm>(f =>
+            {
+                f.addItem(Menu(FOOD_A, 2m));
+                f.addItem(Menu(FOOD_B, 1m));
+                f.addItem(Menu(FOOD_C, 1m));
+                f.addItem(Menu(FOOD_B, 1m));
+                DataTable items = (DataTable)frm.BindingSrcs["ino_item"].DataSource;
+                f.removeItem(items.Rows[3]);
+                Btn(f, "确定").PerformClick();
+            }, errors);
+            // Listed first, as a user sees it: the new row is added after the others.
+            frm.CurrentFun = "refresh";
+            frm.procRefresh();
+            DataTable orders = frm.DsCnt.Tables[frm.MainTable];
+            List<string> before = orders.Rows.Cast<DataRow>().Select(r => (string)r["order_code"]).ToList();
+            frm.CurrentFun = "insert";
+            frm.procInsert();
+            Assert.Equal(before.Count + 1, orders.Rows.Count);
+            Assert.DoesNotContain((string)Current(frm)["order_code"], before);
+        }
+
+        // Checkout at 10 percent with 100 cash through FormPos's button named btnText.
+        static decimal Pay(TrFormOrderIn frm, List<string> errors, string btnText)
+        {
+            decimal change = -1;
+            OnDialog<FormPos>(p =>
+            {
+                p.amtZKL = 10;
+                p.amtSK = 100;
+                change = p.amtZL;
+                Btn(p, btnText).PerformClick();
+            }, errors);
+            frm.CurrentFun = "pos";
+            frm.procProc();
+            return change;
+        }
+
+        static DataTable CashLines(string code)
+        {
+            DataTable cond = TableStruct.DEFAULT.newTable("condition");
+            cond.Rows.Add("bill_code", "=", code, "string");
+            TrPackage req = new TrPackage("cash_line", "refresh");
+            req.TranDataSet.Tables.Add(cond);
+            return Call(req).TranDataSet.Tables["cash_line"];
+        }
+
+        [Fact]
+        public void OrderInFormSavesItemsAndTotals()
+        {
+            RunUi(() =>
+            {
+                var errors = new List<string>();
+                using (Form host = new Form())
+                {
+                    TrFormOrderIn frm = OpenOrderIn(host);
+                    NewOrder(frm, errors);
+                    Assert.Empty(errors);
+                    DataRow order = Current(frm);
+                    Assert.StartsWith("N", (string)order["order_code"]);
+                    Assert.Equal(0, (int)order["status"]);
+                    Assert.Equal(80m, (decimal)order["amount_all"]);
+                    Assert.Equal(10m, (decimal)order["amount_nd"]);
+                    TrPackage req = new TrPackage("in_order", "$get_childtb");
+                    req.addObject("childtb", "ino_item");
+                    DataTable one = order.Table.Clone();
+                    one.ImportRow(order);
+                    req.TranDataSet.Tables.Add(one);
+                    Assert.Equal(3, Call(req).TranDataSet.Tables["ino_item"].Rows.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void UpdateChangesLinesAndCancelKeepsThem()
+        {
+            RunUi(() =>
+            {
+                var errors = new List<string>();
+                using (Form host = new Form())
+                {
+                    TrFormOrderIn frm = OpenOrderIn(host);
+                    NewOrder(frm, errors);
+                    DataTable items = (DataTable)frm.BindingSrcs["ino_item"].DataSource;
+                    // 修改: the two A dropped, two more C (no discount) added.
+                    OnDialog<OrderInForm>(f =>
+                    {
+                        f.removeItem(items.Select("food_code = '" + FOOD_A + "'")[0]);
+                        f.addItem(Menu(FOOD_C, 2m));
+                        Btn(f, "确定").PerformClick();
+                    }, errors);
+                    frm.CurrentFun = "update";
+                    frm.procUpdate();
+                    Assert.Empty(errors);
+                    Assert.Equal(60m, (decimal)Current(frm)["amount_all"]);
+                    Assert.Equal(30m, (decimal)Current(frm)["amount_nd"]);
+                    Assert.Equal(3, items.Rows.Count);
+
+                    // 取消 after removing a line: nothing changes.
+                    OnDialog<OrderInForm>(f =>
+                    {
+                        f.removeItem(items.Rows[0]);
+                        Btn(f, "取消").PerformClick();
+                    }, errors);
+                    frm.procUpdate();
+                    Assert.Empty(errors);
+                    Assert.Equal(3, items.Select().Length);
+                    Assert.Equal(DataRowState.Unchanged, Current(frm).RowState);
+                }
+            });
+        }
+
+        [Fact]
+        public void PosWritesCashLineAndVoidWritesItsRecord()
+        {
+            RunUi(() =>
+            {
+                var errors = new List<string>();
+                using (Form host = new Form())
+                {
+                    TrFormOrderIn frm = OpenOrderIn(host);
+                    NewOrder(frm, errors);
+                    // 80 due, 10 not discountable: 7.00 off, 73 to pay, 27 back from 100.
+                    Assert.Equal(27m, Pay(frm, errors, "收款"));
+                    Assert.Empty(errors);
+                    DataRow order = Current(frm);
+                    string code = (string)order["order_code"];
+                    Assert.Equal(2, (int)order["status"]);
+                    Assert.Equal(73m, (decimal)order["amount"]);
+                    Assert.Equal(7m, (decimal)order["discount"]);
+                    DataRow line = CashLines(code).Rows.Cast<DataRow>().Single();
+                    Assert.Equal("收款", line["line_type"]);
+                    Assert.Equal(73m, (decimal)line["amt_ss"]);
+                    Assert.Equal(27m, (decimal)line["amt_zl"]);
+
+                    frm.CurrentFun = "invalid";
+                    frm.procProc();
+                    Assert.Equal(9, (int)Current(frm)["status"]);
+                    DataRow inv = CashLines(code).Rows.Cast<DataRow>().Single(r => "作废".Equals(r["line_type"]));
+                    Assert.Equal(-73m, (decimal)inv["amt_ss"]);
+                }
+            });
+        }
+
+        [Fact]
+        public void TextPrintFillsHeadBodyTail()
+        {
+            DataTable fmt = TextPrint.getTableFmt("in_order.fmt");
+            foreach (string s in new[] { "head", "body", "tail" })
+                Assert.Contains(fmt.Rows.Cast<DataRow>(), r => s.Equals(r["section"]));
+
+            DataTable own = fmt.Clone();
+            own.Rows.Add("head", "单号:{order_code,-6}|{order_time}");
+            own.Rows.Add("body", "{food_code.text}{amount,8}{nope}");
+            own.Rows.Add("tail", "合计:{amount_all}");
+            DataTable order = new DataTable("in_order");
+            order.Columns.Add("order_code", typeof(string));
+            order.Columns.Add("order_time", typeof(DateTime));
+            order.Columns.Add("amount_all", typeof(decimal));
+            order.Rows.Add("N1", new DateTime(2024, 5, 6, 7, 8, 9), 80m);
+            DataTable item = new DataTable("ino_item");
+            item.Columns.Add("food_code.text", typeof(string));
+            item.Columns.Add("amount", typeof(decimal));
+            item.Rows.Add("米饭", 40m);
+            StringWriter sw = new StringWriter();
+            TextPrint tp = new TextPrint(sw);
+            tp.PrintFmt(own, "head", order.Rows[0]);
+            tp.PrintFmt(own, "body", item.Rows[0]);
+            tp.PrintFmt(own, "tail", order.Rows[0]);
+            string text = sw.ToString();
+            tp.Close();
+            Assert.Equal("单号:N1    |2024-05-06 07:08\r\n米饭   40.00{nope}\r\n合计:80.00\r\n".Replace("\r\n", Environment.NewLine), text);
+        }
+
+        [Fact]
+        public void PayAndPrintWritesReceiptThroughCharPrinterFile()
+        {
+            string file = Path.Combine(_dir, "lpt.txt");
+            File.WriteAllText(file, "");
+            ClientConfig.DEFAULT.setConfig("printer.type", "char");
+            ClientConfig.DEFAULT.setConfig("printer.port", file);
+            string code = null;
+            RunUi(() =>
+            {
+                var errors = new List<string>();
+                using (Form host = new Form())
+                {
+                    TrFormOrderIn frm = OpenOrderIn(host);
+                    NewOrder(frm, errors);
+                    // 收款并打印: pays, then prints through PortStream into the file.
+                    Pay(frm, errors, "收款并打印");
+                    Assert.Empty(errors);
+                    code = (string)Current(frm)["order_code"];
+                }
+            });
+            string text = File.ReadAllText(file);
+            Assert.Contains(code, text);
+            Assert.Contains("米饭" + RUN, text);
+            Assert.Contains("啤酒" + RUN, text);
+            Assert.EndsWith("\f", text);
+        }
+
+        [Fact]
+        public void UnpaidOrderPrintRefused()
+        {
+            RunUi(() =>
+            {
+                var errors = new List<string>();
+                using (Form host = new Form())
+                {
+                    TrFormOrderIn frm = OpenOrderIn(host);
+                    NewOrder(frm, errors);
+                    Assert.Empty(errors);
+                    frm.CurrentFun = "print";
+                    Exp e = Assert.Throws<Exp>(() => frm.procPrint());
+                    Assert.Equal("单据未收款，不能打印", e.Message);
+                }
+            });
+        }
+
+        [Fact]
+        public void PrintFormatEditorLoadsAndSavesInOrderFmt()
+        {
+            RunUi(() =>
+            {
+                using (FormPrtFormat f = new FormPrtFormat())
+                {
+                    f.Init("in_order");
+                    string text = f.FmtText;
+                    Assert.Contains("[body]", text);
+                    f.saveFmt();
+                    Assert.Equal(text, f.FmtText);
+                }
+            });
+        }
+    }
+}
