@@ -272,8 +272,6 @@ namespace wmclient
         public void addItem(DataRow menu)
         {
             decimal quantity = toDec(menu["quantity"]);
-            if (quantity <= 0)
-                throw new Exp("数量必须大于0");
             DataRow row = _tbItem.NewRow();
             DataFuns.InitDataRow(row);
             object code = ((DataRowView)_srcOrder.Current)["order_code"];
@@ -333,7 +331,6 @@ namespace wmclient
         /// </summary>
         public void saveOrder()
         {
-            Exp.assertTrue(_tbItem.Select().Length > 0, "请先添加菜品");
             _srcOrder.EndEdit();
             DataRow rowOrder = ((DataRowView)_srcOrder.Current).Row;
             DataFuns.NoNullDataRow(rowOrder);

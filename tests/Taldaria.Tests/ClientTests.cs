@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,6 +9,7 @@ using Taldaria.CustControls.KRBTabControl;
 using Taldaria.Misc;
 using wmclient;
 using Xunit;
+using static Taldaria.Tests.TestEnv;
 
 namespace Taldaria.Tests
 {
@@ -20,16 +20,12 @@ namespace Taldaria.Tests
     {
         static bool _started;
 
-        // A private copy of the shipped settings, keepalive off so no ping thread outlives a test.
+        // Settings from a copy of the shipped wmclient.xml, logged in, Program.Init run once.
         static void Start()
         {
             if (_started) return;
-            string cfg = Path.Combine(Path.GetTempPath(), "wmclient-test.xml");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wmclient.xml"), cfg, true);
-            Environment.SetEnvironmentVariable(ClientConfig.ENV_CONFIG, cfg);
-            ClientConfig.DEFAULT.init();
-            ClientConfig.DEFAULT.setConfig("server.keepalive", "false");
-            if (Exp.LOG == null) Exp.LOG = new TinyLog("test");
+            UseConfig();
+            EnsureLog();
             new FormLogin().Login("admin", "admin");
             ClientCtx.DEFAULT.SysDataSet.Tables.Clear();
             RunInit();
@@ -45,26 +41,6 @@ namespace Taldaria.Tests
         static KRBTabControl Tabs(FormMain f)
         {
             return (KRBTabControl)typeof(FormMain).GetField("tabControl1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-        }
-
-        // Closes whatever modal window (message box, FormCall) opens while act runs; returns their titles.
-        static List<string> ClosingDialogs(Action act)
-        {
-            List<string> titles = new List<string>();
-            using (System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer())
-            {
-                tm.Interval = 300;
-                tm.Tick += delegate
-                {
-                    List<Form> open = new List<Form>();
-                    foreach (Form d in Application.OpenForms) open.Add(d);
-                    foreach (Form d in open)
-                        if (d.Modal) { titles.Add(d.Text); d.Close(); }
-                };
-                tm.Start();
-                act();
-            }
-            return titles;
         }
 
         [Fact]

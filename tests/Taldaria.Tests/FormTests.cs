@@ -7,6 +7,7 @@ using Taldaria.Comm;
 using Taldaria.Misc;
 using wmclient;
 using Xunit;
+using static Taldaria.Tests.TestEnv;
 
 namespace Taldaria.Tests
 {
@@ -17,18 +18,12 @@ namespace Taldaria.Tests
     /// </summary>
     public class FormTests
     {
-        static readonly string RUN = (DateTime.Now.Ticks / 10000 % 100000000).ToString("00000000");
         static int _seq;
 
         public FormTests()
         {
-            if (Exp.LOG == null) Exp.LOG = new TinyLog("test", Level.DEBUG);
-            string p = Environment.GetEnvironmentVariable("WMSERVER_PORT");
-            ClientCtx.DEFAULT.CliComm = new ClientComm("127.0.0.1", String.IsNullOrEmpty(p) ? 9300 : int.Parse(p));
-            TrPackage req = new TrPackage("login", CommConst.FUN_CUSTOM_LOGIN);
-            req.addObject("user", "admin");
-            req.addObject("password", SecurityFuns.getMd5Hash("admin"));
-            ClientCtx.DEFAULT.CliComm.callTran(req);
+            EnsureLog();
+            LoginClient();
         }
 
         static string NewCode(string prefix)
@@ -36,48 +31,11 @@ namespace Taldaria.Tests
             return prefix + RUN + (++_seq);
         }
 
-        // What FormMain.showTranForm does, on a hidden host window.
-        static T Open<T>(string code, T form) where T : TrForm0
-        {
-            TrPackage req = new TrPackage("system", "get_tran");
-            req.addObject("$tran_code", code);
-            TrPackage rsp = ClientCtx.DEFAULT.CliComm.callTran(req);
-            Form host = new Form();
-            host.Controls.Add(form);
-            form.Init((DataSet)rsp.getObject("$tran_cnt"), (DataSet)rsp.getObject("$tran_fmt"));
-            form.Dock = DockStyle.Fill;
-            form.ShowForm();
-            return form;
-        }
-
         // Runs a command; a message box it raises is closed and fails the test.
         static void Cmd(TrForm0 form, string name, string type)
         {
-            List<string> msgs = Dialogs(() => form.ProcCommand(new TrCommand(form, name, type)));
+            List<string> msgs = ClosingDialogs(() => form.ProcCommand(new TrCommand(form, name, type)));
             Assert.Empty(msgs);
-        }
-
-        static List<string> Dialogs(Action act)
-        {
-            List<string> msgs = new List<string>();
-            using (Timer tm = new Timer())
-            {
-                tm.Interval = 300;
-                tm.Tick += delegate
-                {
-                    List<Form> open = new List<Form>();
-                    foreach (Form d in Application.OpenForms) open.Add(d);
-                    foreach (Form d in open)
-                    {
-                        if (!d.Modal) continue;
-                        msgs.Add(d.Text);
-                        d.Close();
-                    }
-                };
-                tm.Start();
-                act();
-            }
-            return msgs;
         }
 
         static DataRow Find(TrForm0 form, string col, object value)
@@ -268,15 +226,13 @@ namespace Taldaria.Tests
 
         static void PaidInOrder(decimal amount)
         {
-            TrPackage req = new TrPackage("system", "get_tran");
-            req.addObject("$tran_code", "in_order");
-            DataSet cnt = (DataSet)ClientCtx.DEFAULT.CliComm.callTran(req).getObject("$tran_cnt");
+            DataSet cnt = GetTran(ClientCtx.DEFAULT.CliComm, "in_order", CommConst.CM_TRAN_CNT);
             DataTable order = cnt.Tables["in_order"].Clone();
             DataRow row = order.NewRow();
             DataFuns.InitDataRow(row);
             row["amount_all"] = amount;
             order.Rows.Add(row);
-            req = new TrPackage("in_order", "insert");
+            TrPackage req = new TrPackage("in_order", "insert");
             req.TranDataSet.Tables.Add(order);
             req.TranDataSet.Tables.Add(cnt.Tables["ino_item"].Clone());
             DataTable saved = ClientCtx.DEFAULT.CliComm.callTran(req).TranDataSet.Tables["in_order"];
@@ -360,7 +316,7 @@ namespace Taldaria.Tests
             Assert.Equal(DataRowState.Unchanged, row.RowState);
 
             // Through the toolbar's path the refusal is shown in a message box.
-            List<string> msgs = Dialogs(() => unit.ProcCommand(new TrCommand(unit, "delete", "delete")));
+            List<string> msgs = ClosingDialogs(() => unit.ProcCommand(new TrCommand(unit, "delete", "delete")));
             Assert.Equal(new[] { "出错" }, msgs.ToArray());
             Assert.NotNull(Find(unit, "unit_code", u));
         }

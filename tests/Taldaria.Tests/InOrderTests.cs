@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using Taldaria.Client;
 using Taldaria.Comm;
 using Taldaria.Misc;
 using wmclient;
 using Xunit;
+using static Taldaria.Tests.TestEnv;
 
 namespace Taldaria.Tests
 {
@@ -21,40 +20,13 @@ namespace Taldaria.Tests
     /// </summary>
     public class InOrderTests : IDisposable
     {
-        static readonly string RUN = (DateTime.Now.Ticks / 10000 % 100000000).ToString("00000000");
-        static bool _seeded;
-        // Two food types; FOOD_C takes no discount.
-        static readonly string FOOD_A = "IA" + RUN, FOOD_B = "IB" + RUN, FOOD_C = "IC" + RUN;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "iotest-" + Guid.NewGuid().ToString("N"));
+        readonly string _dir = TempDir("iotest-");
 
         public InOrderTests()
         {
-            Directory.CreateDirectory(_dir);
-            string cfg = Path.Combine(_dir, "wmclient.xml");
-            File.WriteAllText(cfg, "<?xml version=\"1.0\" encoding=\"utf-8\"?><config>" +
-                "<server addr=\"127.0.0.1\" port=\"" + Port + "\" keepalive=\"false\" /><init show=\"false\" />" +
-                "<device name=\"\" location=\"\" /><printer type=\"\" port=\"\" name=\"\" /></config>");
-            Environment.SetEnvironmentVariable("WMCLIENT_CONFIG", cfg);
-            ClientConfig.DEFAULT.init();
-
-            ClientCtx.DEFAULT.CliComm = new ClientComm("127.0.0.1", Port);
-            TrPackage req = new TrPackage("login", CommConst.FUN_CUSTOM_LOGIN);
-            req.addObject("user", "admin");
-            req.addObject("password", SecurityFuns.getMd5Hash("admin"));
-            Call(req);
-            if (!_seeded)
-            {
-                Save("unit", "unit", "unit_code", "IU" + RUN, "unit_name", "份");
-                Save("food_type", "food_type", "type_code", "IT1" + RUN, "type_name", "主食" + RUN);
-                Save("food_type", "food_type", "type_code", "IT2" + RUN, "type_name", "酒水" + RUN);
-                Save("menu", "menu_item", "item_code", FOOD_A, "item_name", "米饭" + RUN, "item_type", "IT1" + RUN,
-                    "unit", "IU" + RUN, "price", 20m, "disc_flag", 1);
-                Save("menu", "menu_item", "item_code", FOOD_B, "item_name", "面条" + RUN, "item_type", "IT1" + RUN,
-                    "unit", "IU" + RUN, "price", 30m, "disc_flag", 1);
-                Save("menu", "menu_item", "item_code", FOOD_C, "item_name", "啤酒" + RUN, "item_type", "IT2" + RUN,
-                    "unit", "IU" + RUN, "price", 10m, "disc_flag", 0);
-                _seeded = true;
-            }
+            UseConfig(_dir);
+            LoginClient();
+            Seed();
         }
 
         public void Dispose()
@@ -62,105 +34,9 @@ namespace Taldaria.Tests
             Directory.Delete(_dir, true);
         }
 
-        static int Port
-        {
-            get
-            {
-                string p = Environment.GetEnvironmentVariable("WMSERVER_PORT");
-                return String.IsNullOrEmpty(p) ? 9300 : int.Parse(p);
-            }
-        }
-
-        static TrPackage Call(TrPackage req)
-        {
-            return ClientCtx.DEFAULT.CliComm.callTran(req);
-        }
-
-        static void Save(string tran, string table, params object[] kv)
-        {
-            TrPackage fmt = new TrPackage("system", "get_tran");
-            fmt.addObject("$tran_code", tran);
-            DataTable tb = ((DataSet)Call(fmt).getObject("$tran_cnt")).Tables[table].Clone();
-            DataRow row = tb.NewRow();
-            for (int i = 0; i < kv.Length; i += 2)
-                row[(string)kv[i]] = kv[i + 1];
-            tb.Rows.Add(row);
-            TrPackage req = new TrPackage(tran, "insert");
-            req.TranDataSet.Tables.Add(tb);
-            Call(req);
-        }
-
-        // Runs body on its own UI thread; a stuck dialog fails the test instead of hanging it.
-        static void RunUi(Action body)
-        {
-            Exception err = null;
-            Thread t = new Thread(() =>
-            {
-                try { body(); }
-                catch (Exception e) { err = e; }
-            });
-            t.IsBackground = true;
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            Assert.True(t.Join(90000), "界面线程超时");
-            if (err != null) ExceptionDispatchInfo.Capture(err).Throw();
-        }
-
-        // When a T opens, runs act on it inside its modal loop; another dialog left open is
-        // recorded and closed.
-        static void OnDialog<T>(Action<T> act, List<string> errors) where T : Form
-        {
-            System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer();
-            tm.Interval = 300;
-            int ticks = 0;
-            tm.Tick += (s, e) =>
-            {
-                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-                if (f != null || ++ticks > 60)
-                {
-                    tm.Stop();
-                    tm.Dispose();
-                }
-                if (f != null)
-                {
-                    try { act(f); }
-                    catch (Exception ex) { errors.Add(ex.ToString()); f.Close(); }
-                }
-                else if (ticks > 60)
-                {
-                    foreach (Form o in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList())
-                    {
-                        errors.Add("意外的窗口：" + o.Text);
-                        o.Close();
-                    }
-                }
-            };
-            tm.Start();
-        }
-
-        static Button Btn(Control parent, string text)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is Button && c.Text == text) return (Button)c;
-                Button r = Btn(c, text);
-                if (r != null) return r;
-            }
-            return null;
-        }
-
         static TrFormOrderIn OpenOrderIn(Form host)
         {
-            TrPackage req = new TrPackage("system", "get_tran");
-            req.addObject("$tran_code", "in_order");
-            TrPackage rsp = Call(req);
-            TrFormOrderIn frm = new TrFormOrderIn();
-            frm.MainForm = host;
-            host.Controls.Add(frm);
-            frm.Init((DataSet)rsp.getObject("$tran_cnt"), (DataSet)rsp.getObject("$tran_fmt"));
-            frm.Dock = DockStyle.Fill;
-            frm.ShowForm();
-            return frm;
+            return Open("in_order", new TrFormOrderIn { MainForm = host }, host);
         }
 
         static DataRow Menu(string code, decimal qty)
@@ -170,11 +46,6 @@ namespace Taldaria.Tests
             DataRow row = tb.Select("item_code = '" + code + "'")[0];
             row["quantity"] = qty;
             return row;
-        }
-
-        static DataRow Current(TrFormOrderIn frm)
-        {
-            return ((DataRowView)frm.BindingSrcs[frm.MainTable].Current).Row;
         }
 
         // Through 新增: 2 x A (20), B (30), C (10, no discount), a fourth line added and removed.

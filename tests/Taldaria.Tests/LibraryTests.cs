@@ -13,19 +13,19 @@ using Taldaria.Comm;
 using Taldaria.Device;
 using Taldaria.Misc;
 using Xunit;
+using static Taldaria.Tests.TestEnv;
 
 namespace Taldaria.Tests
 {
     public class LibraryTests : IDisposable
     {
         static readonly DateTime T0 = new DateTime(2026, 12, 14, 8, 30, 15);
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "tltest-" + Guid.NewGuid().ToString("N"));
+        readonly string _dir = TempDir("tltest-");
 
+        // AppServer, ModemPort and FixPhonePort write through Exp.LOG without a null check.
         public LibraryTests()
         {
-            Directory.CreateDirectory(_dir);
-            // AppServer, ModemPort and FixPhonePort write through Exp.LOG without a null check.
-            if (Exp.LOG == null) Exp.LOG = new TinyLog("test", Level.DEBUG);
+            EnsureLog();
         }
 
         public void Dispose() { Directory.Delete(_dir, true); }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Taldaria.Client;
@@ -13,6 +11,7 @@ using Taldaria.Device;
 using Taldaria.Misc;
 using wmclient;
 using Xunit;
+using static Taldaria.Tests.TestEnv;
 
 namespace Taldaria.Tests
 {
@@ -23,30 +22,13 @@ namespace Taldaria.Tests
     /// </summary>
     public class OutOrderTests : IDisposable
     {
-        static readonly string RUN = (DateTime.Now.Ticks / 10000 % 100000000).ToString("00000000");
-        static bool _seeded;
-        readonly string _dir = Path.Combine(Path.GetTempPath(), "ootest-" + Guid.NewGuid().ToString("N"));
-
-        // Menu of the tests: two food types, the last dish takes no discount.
-        static readonly string TYPE1 = "T1" + RUN, TYPE2 = "T2" + RUN;
-        static readonly string FOOD_A = "A" + RUN, FOOD_B = "B" + RUN, FOOD_C = "C" + RUN;
+        readonly string _dir = TempDir("ootest-");
 
         public OutOrderTests()
         {
-            Directory.CreateDirectory(_dir);
-            if (Exp.LOG == null) Exp.LOG = new TinyLog("test", Level.DEBUG);
-            string cfg = Path.Combine(_dir, "wmclient.xml");
-            File.WriteAllText(cfg, "<?xml version=\"1.0\" encoding=\"utf-8\"?><config>" +
-                "<server addr=\"127.0.0.1\" port=\"" + Port + "\" keepalive=\"false\" /><init show=\"false\" />" +
-                "<device name=\"\" location=\"\" /><printer type=\"\" port=\"\" name=\"\" /></config>");
-            Environment.SetEnvironmentVariable("WMCLIENT_CONFIG", cfg);
-            ClientConfig.DEFAULT.init();
-
-            ClientCtx.DEFAULT.CliComm = new ClientComm("127.0.0.1", Port);
-            TrPackage req = new TrPackage("login", CommConst.FUN_CUSTOM_LOGIN);
-            req.addObject("user", "admin");
-            req.addObject("password", SecurityFuns.getMd5Hash("admin"));
-            ClientCtx.DEFAULT.CliComm.callTran(req);
+            EnsureLog();
+            UseConfig(_dir);
+            LoginClient();
 
             if (ClientCtx.DEFAULT.SysDataSet.Tables["called"] == null)
             {
@@ -67,132 +49,14 @@ namespace Taldaria.Tests
             Directory.Delete(_dir, true);
         }
 
-        static int Port
-        {
-            get
-            {
-                string p = Environment.GetEnvironmentVariable("WMSERVER_PORT");
-                return String.IsNullOrEmpty(p) ? 9300 : int.Parse(p);
-            }
-        }
-
-        static TrPackage Call(TrPackage req)
-        {
-            return ClientCtx.DEFAULT.CliComm.callTran(req);
-        }
-
-        static void Save(string tran, string table, params object[] kv)
-        {
-            TrPackage fmt = new TrPackage("system", "get_tran");
-            fmt.addObject("$tran_code", tran);
-            DataSet cnt = (DataSet)Call(fmt).getObject("$tran_cnt");
-            DataTable tb = cnt.Tables[table].Clone();
-            DataRow row = tb.NewRow();
-            for (int i = 0; i < kv.Length; i += 2)
-                row[(string)kv[i]] = kv[i + 1];
-            tb.Rows.Add(row);
-            TrPackage req = new TrPackage(tran, "insert");
-            req.TranDataSet.Tables.Add(tb);
-            Call(req);
-        }
-
-        static void Seed()
-        {
-            if (_seeded) return;
-            Save("unit", "unit", "unit_code", "U" + RUN, "unit_name", "份");
-            Save("cust_type", "cust_type", "type_code", "K" + RUN, "type_name", "普通" + RUN);
-            Save("food_type", "food_type", "type_code", TYPE1, "type_name", "热菜" + RUN);
-            Save("food_type", "food_type", "type_code", TYPE2, "type_name", "饮料" + RUN);
-            Save("menu", "menu_item", "item_code", FOOD_A, "item_name", "炒饭" + RUN, "item_type", TYPE1,
-                "unit", "U" + RUN, "price", 20m, "disc_flag", 1);
-            Save("menu", "menu_item", "item_code", FOOD_B, "item_name", "果汁" + RUN, "item_type", TYPE2,
-                "unit", "U" + RUN, "price", 30m, "disc_flag", 1);
-            Save("menu", "menu_item", "item_code", FOOD_C, "item_name", "啤酒" + RUN, "item_type", TYPE2,
-                "unit", "U" + RUN, "price", 10m, "disc_flag", 0);
-            _seeded = true;
-        }
-
         static string NewPhone()
         {
             return "139" + (DateTime.Now.Ticks / 10 % 100000000).ToString("00000000");
         }
 
-        // Runs the body on its own UI thread; a stuck dialog fails the test instead of hanging it.
-        static void RunUi(Action body)
-        {
-            Exception err = null;
-            Thread t = new Thread(() =>
-            {
-                try { body(); }
-                catch (Exception e) { err = e; }
-            });
-            t.IsBackground = true;
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            Assert.True(t.Join(90000), "界面线程超时");
-            if (err != null) ExceptionDispatchInfo.Capture(err).Throw();
-        }
-
-        // When a T opens, runs act on it inside its modal loop; any other dialog that stays open
-        // (e.g. an error MessageBox) is recorded and closed so the test fails instead of hanging.
-        static void OnDialog<T>(Action<T> act, List<string> errors) where T : Form
-        {
-            System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer();
-            tm.Interval = 300;
-            int ticks = 0;
-            tm.Tick += (s, e) =>
-            {
-                ++ticks;
-                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-                if (f != null)
-                {
-                    tm.Stop();
-                    tm.Dispose();
-                    try { act(f); }
-                    catch (Exception ex) { errors.Add(ex.ToString()); f.Close(); }
-                    return;
-                }
-                if (ticks > 60)
-                {
-                    tm.Stop();
-                    tm.Dispose();
-                    foreach (Form o in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList())
-                    {
-                        errors.Add("意外的窗口：" + o.Text + " " + String.Join(" ", o.Controls.Cast<Control>().Select(c => c.Text)));
-                        o.Close();
-                    }
-                }
-            };
-            tm.Start();
-        }
-
-        static TC Find<TC>(Control parent, Func<TC, bool> pred) where TC : Control
-        {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is TC && pred((TC)c)) return (TC)c;
-                TC r = Find(c, pred);
-                if (r != null) return r;
-            }
-            return null;
-        }
-
-        static Button Btn(Control parent, string text)
-        {
-            return Find<Button>(parent, b => b.Text == text);
-        }
-
         static TrFormOrderOut OpenOrderOut(Form host)
         {
-            TrPackage req = new TrPackage("system", "get_tran");
-            req.addObject("$tran_code", "out_order");
-            TrPackage rsp = Call(req);
-            TrFormOrderOut frm = new TrFormOrderOut();
-            frm.MainForm = host;
-            host.Controls.Add(frm);
-            frm.Init((DataSet)rsp.getObject("$tran_cnt"), (DataSet)rsp.getObject("$tran_fmt"));
-            frm.Dock = DockStyle.Fill;
-            frm.ShowForm();
+            TrFormOrderOut frm = Open("out_order", new TrFormOrderOut { MainForm = host }, host);
             frm.procRefresh();
             return frm;
         }
@@ -211,11 +75,6 @@ namespace Taldaria.Tests
                 }
             }
             throw new Exception("菜单中没有 " + code);
-        }
-
-        static DataRow Current(TrFormOrderOut frm)
-        {
-            return ((DataRowView)frm.BindingSrcs[frm.MainTable].Current).Row;
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Taldaria.Client;
 using Taldaria.Comm;
 using Taldaria.Misc;
 using Xunit;
+using static Taldaria.Tests.TestEnv;
 
 namespace Taldaria.Tests
 {
@@ -13,45 +14,6 @@ namespace Taldaria.Tests
     /// </summary>
     public class ServerTests
     {
-        static int Port
-        {
-            get
-            {
-                string p = Environment.GetEnvironmentVariable("WMSERVER_PORT");
-                return String.IsNullOrEmpty(p) ? 9300 : int.Parse(p);
-            }
-        }
-
-        static TrPackage LoginPkg(string password)
-        {
-            TrPackage req = new TrPackage("login", CommConst.FUN_CUSTOM_LOGIN);
-            req.addObject("user", "admin");
-            req.addObject("password", SecurityFuns.getMd5Hash(password));
-            return req;
-        }
-
-        static ClientComm Login()
-        {
-            ClientComm cc = new ClientComm("127.0.0.1", Port);
-            cc.callTran(LoginPkg("admin"));
-            return cc;
-        }
-
-        static TrPackage Call(ClientComm cc, string tran, string fun, params DataTable[] tbs)
-        {
-            TrPackage req = new TrPackage(tran, fun);
-            foreach (DataTable tb in tbs)
-                req.TranDataSet.Tables.Add(tb);
-            return cc.callTran(req);
-        }
-
-        static DataSet GetTran(ClientComm cc, string code, string box)
-        {
-            TrPackage req = new TrPackage("system", "get_tran");
-            req.addObject(CommConst.CM_TRAN_CODE, code);
-            return (DataSet)cc.callTran(req).getObject(box);
-        }
-
         [Fact]
         public void LoginRefusesWrongPasswordThenAccepts()
         {

@@ -1,4 +1,4 @@
-// Stand-in for the application server: sessions and the transactions of the team contract, each
+// Stand-in for the application server: sessions and the transactions the client calls, each
 // answer computed from PostgreSQL.
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ namespace wmserver
             TableStruct.DEFAULT.newTable(CommConst.TB_PROPERTY);
         }
 
-        // PostgreSQL refusals in the contract's words; anything else by its own message.
+        // PostgreSQL refusals in the words the client shows; anything else by its own message.
         public string ErrorText(TrPackage req, Exception e)
         {
             PostgresException pe = e as PostgresException;
