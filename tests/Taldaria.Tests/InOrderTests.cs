@@ -72,6 +72,21 @@ namespace Taldaria.Tests
             Assert.DoesNotContain((string)Current(frm)["order_code"], before);
         }
 
+        // Runs body on its own UI thread with a new order saved through OrderInForm.
+        static void WithNewOrder(Action<TrFormOrderIn, List<string>> body)
+        {
+            RunUi(() =>
+            {
+                var errors = new List<string>();
+                using (Form host = new Form())
+                {
+                    TrFormOrderIn frm = OpenOrderIn(host);
+                    NewOrder(frm, errors);
+                    body(frm, errors);
+                }
+            });
+        }
+
         // Checkout at 10 percent with 100 cash through FormPos's button named btnText.
         static decimal Pay(TrFormOrderIn frm, List<string> errors, string btnText)
         {
@@ -100,97 +115,79 @@ namespace Taldaria.Tests
         [Fact]
         public void OrderInFormSavesItemsAndTotals()
         {
-            RunUi(() =>
+            WithNewOrder((frm, errors) =>
             {
-                var errors = new List<string>();
-                using (Form host = new Form())
-                {
-                    TrFormOrderIn frm = OpenOrderIn(host);
-                    NewOrder(frm, errors);
-                    Assert.Empty(errors);
-                    DataRow order = Current(frm);
-                    Assert.StartsWith("N", (string)order["order_code"]);
-                    Assert.Equal(0, (int)order["status"]);
-                    Assert.Equal(80m, (decimal)order["amount_all"]);
-                    Assert.Equal(10m, (decimal)order["amount_nd"]);
-                    TrPackage req = new TrPackage("in_order", "$get_childtb");
-                    req.addObject("childtb", "ino_item");
-                    DataTable one = order.Table.Clone();
-                    one.ImportRow(order);
-                    req.TranDataSet.Tables.Add(one);
-                    Assert.Equal(3, Call(req).TranDataSet.Tables["ino_item"].Rows.Count);
-                }
+                Assert.Empty(errors);
+                DataRow order = Current(frm);
+                Assert.StartsWith("N", (string)order["order_code"]);
+                Assert.Equal(0, (int)order["status"]);
+                Assert.Equal(80m, (decimal)order["amount_all"]);
+                Assert.Equal(10m, (decimal)order["amount_nd"]);
+                TrPackage req = new TrPackage("in_order", "$get_childtb");
+                req.addObject("childtb", "ino_item");
+                DataTable one = order.Table.Clone();
+                one.ImportRow(order);
+                req.TranDataSet.Tables.Add(one);
+                Assert.Equal(3, Call(req).TranDataSet.Tables["ino_item"].Rows.Count);
             });
         }
 
         [Fact]
         public void UpdateChangesLinesAndCancelKeepsThem()
         {
-            RunUi(() =>
+            WithNewOrder((frm, errors) =>
             {
-                var errors = new List<string>();
-                using (Form host = new Form())
+                DataTable items = (DataTable)frm.BindingSrcs["ino_item"].DataSource;
+                // 修改: the two A dropped, two more C (no discount) added.
+                OnDialog<OrderInForm>(f =>
                 {
-                    TrFormOrderIn frm = OpenOrderIn(host);
-                    NewOrder(frm, errors);
-                    DataTable items = (DataTable)frm.BindingSrcs["ino_item"].DataSource;
-                    // 修改: the two A dropped, two more C (no discount) added.
-                    OnDialog<OrderInForm>(f =>
-                    {
-                        f.removeItem(items.Select("food_code = '" + FOOD_A + "'")[0]);
-                        f.addItem(Menu(FOOD_C, 2m));
-                        Btn(f, "确定").PerformClick();
-                    }, errors);
-                    frm.CurrentFun = "update";
-                    frm.procUpdate();
-                    Assert.Empty(errors);
-                    Assert.Equal(60m, (decimal)Current(frm)["amount_all"]);
-                    Assert.Equal(30m, (decimal)Current(frm)["amount_nd"]);
-                    Assert.Equal(3, items.Rows.Count);
+                    f.removeItem(items.Select("food_code = '" + FOOD_A + "'")[0]);
+                    f.addItem(Menu(FOOD_C, 2m));
+                    Btn(f, "确定").PerformClick();
+                }, errors);
+                frm.CurrentFun = "update";
+                frm.procUpdate();
+                Assert.Empty(errors);
+                Assert.Equal(60m, (decimal)Current(frm)["amount_all"]);
+                Assert.Equal(30m, (decimal)Current(frm)["amount_nd"]);
+                Assert.Equal(3, items.Rows.Count);
 
-                    // 取消 after removing a line: nothing changes.
-                    OnDialog<OrderInForm>(f =>
-                    {
-                        f.removeItem(items.Rows[0]);
-                        Btn(f, "取消").PerformClick();
-                    }, errors);
-                    frm.procUpdate();
-                    Assert.Empty(errors);
-                    Assert.Equal(3, items.Select().Length);
-                    Assert.Equal(DataRowState.Unchanged, Current(frm).RowState);
-                }
+                // 取消 after removing a line: nothing changes.
+                OnDialog<OrderInForm>(f =>
+                {
+                    f.removeItem(items.Rows[0]);
+                    Btn(f, "取消").PerformClick();
+                }, errors);
+                frm.procUpdate();
+                Assert.Empty(errors);
+                Assert.Equal(3, items.Select().Length);
+                Assert.Equal(DataRowState.Unchanged, Current(frm).RowState);
             });
         }
 
         [Fact]
         public void PosWritesCashLineAndVoidWritesItsRecord()
         {
-            RunUi(() =>
+            WithNewOrder((frm, errors) =>
             {
-                var errors = new List<string>();
-                using (Form host = new Form())
-                {
-                    TrFormOrderIn frm = OpenOrderIn(host);
-                    NewOrder(frm, errors);
-                    // 80 due, 10 not discountable: 7.00 off, 73 to pay, 27 back from 100.
-                    Assert.Equal(27m, Pay(frm, errors, "收款"));
-                    Assert.Empty(errors);
-                    DataRow order = Current(frm);
-                    string code = (string)order["order_code"];
-                    Assert.Equal(2, (int)order["status"]);
-                    Assert.Equal(73m, (decimal)order["amount"]);
-                    Assert.Equal(7m, (decimal)order["discount"]);
-                    DataRow line = CashLines(code).Rows.Cast<DataRow>().Single();
-                    Assert.Equal("收款", line["line_type"]);
-                    Assert.Equal(73m, (decimal)line["amt_ss"]);
-                    Assert.Equal(27m, (decimal)line["amt_zl"]);
+                // 80 due, 10 not discountable: 7.00 off, 73 to pay, 27 back from 100.
+                Assert.Equal(27m, Pay(frm, errors, "收款"));
+                Assert.Empty(errors);
+                DataRow order = Current(frm);
+                string code = (string)order["order_code"];
+                Assert.Equal(2, (int)order["status"]);
+                Assert.Equal(73m, (decimal)order["amount"]);
+                Assert.Equal(7m, (decimal)order["discount"]);
+                DataRow line = CashLines(code).Rows.Cast<DataRow>().Single();
+                Assert.Equal("收款", line["line_type"]);
+                Assert.Equal(73m, (decimal)line["amt_ss"]);
+                Assert.Equal(27m, (decimal)line["amt_zl"]);
 
-                    frm.CurrentFun = "invalid";
-                    frm.procProc();
-                    Assert.Equal(9, (int)Current(frm)["status"]);
-                    DataRow inv = CashLines(code).Rows.Cast<DataRow>().Single(r => "作废".Equals(r["line_type"]));
-                    Assert.Equal(-73m, (decimal)inv["amt_ss"]);
-                }
+                frm.CurrentFun = "invalid";
+                frm.procProc();
+                Assert.Equal(9, (int)Current(frm)["status"]);
+                DataRow inv = CashLines(code).Rows.Cast<DataRow>().Single(r => "作废".Equals(r["line_type"]));
+                Assert.Equal(-73m, (decimal)inv["amt_ss"]);
             });
         }
 
@@ -232,18 +229,12 @@ namespace Taldaria.Tests
             ClientConfig.DEFAULT.setConfig("printer.type", "char");
             ClientConfig.DEFAULT.setConfig("printer.port", file);
             string code = null;
-            RunUi(() =>
+            WithNewOrder((frm, errors) =>
             {
-                var errors = new List<string>();
-                using (Form host = new Form())
-                {
-                    TrFormOrderIn frm = OpenOrderIn(host);
-                    NewOrder(frm, errors);
-                    // 收款并打印: pays, then prints through PortStream into the file.
-                    Pay(frm, errors, "收款并打印");
-                    Assert.Empty(errors);
-                    code = (string)Current(frm)["order_code"];
-                }
+                // 收款并打印: pays, then prints through PortStream into the file.
+                Pay(frm, errors, "收款并打印");
+                Assert.Empty(errors);
+                code = (string)Current(frm)["order_code"];
             });
             string text = File.ReadAllText(file);
             Assert.Contains(code, text);
@@ -255,18 +246,12 @@ namespace Taldaria.Tests
         [Fact]
         public void UnpaidOrderPrintRefused()
         {
-            RunUi(() =>
+            WithNewOrder((frm, errors) =>
             {
-                var errors = new List<string>();
-                using (Form host = new Form())
-                {
-                    TrFormOrderIn frm = OpenOrderIn(host);
-                    NewOrder(frm, errors);
-                    Assert.Empty(errors);
-                    frm.CurrentFun = "print";
-                    Exp e = Assert.Throws<Exp>(() => frm.procPrint());
-                    Assert.Equal("单据未收款，不能打印", e.Message);
-                }
+                Assert.Empty(errors);
+                frm.CurrentFun = "print";
+                Exp e = Assert.Throws<Exp>(() => frm.procPrint());
+                Assert.Equal("单据未收款，不能打印", e.Message);
             });
         }
 
