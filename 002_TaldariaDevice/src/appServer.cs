@@ -113,7 +113,8 @@ namespace Taldaria.Device
         public void stop()
         {
             Exp.LOG.Info("停止APP服务...");
-            foreach (AppService svc in _trServices)
+            // A copy: each stopped service removes itself from _trServices through OnServiceClose.
+            foreach (AppService svc in _trServices.ToArray())
             {
                 svc.Stop();
             }

@@ -40,7 +40,16 @@ namespace Taldaria.Misc
 						for (int i = 0; i < c.Length; i++)
 						{
 							if (c[i] > 256)
+							{
+								//宽字符放不下时，先另起新行
+								if (ccols + 2 > cols && ccols > 0)
+								{
+									swtr.WriteLine(c, soff, i - soff);
+									ccols = 0;
+									soff = i;
+								}
 								ccols += 2;
+							}
 							else
 								ccols += 1;
 							//当字符数等于或大于列数宽度时，另起新行输出

@@ -7,8 +7,8 @@ using Taldaria.Device;
 namespace wmclient
 {
     /// <summary>
-    /// 客户端配置：exe 旁的 wmclient.xml（环境变量 WMCLIENT_CONFIG 可改路径），
-    /// 以及由配置得到的来电设备、收款窗口和打印机。
+    /// The client's settings: wmclient.xml beside the exe (the environment variable WMCLIENT_CONFIG
+    /// can name another path), and the call device, cash window and printer taken from them.
     /// </summary>
     public class ClientConfig : ConfigFile
     {
@@ -48,7 +48,7 @@ namespace wmclient
         }
 
         /// <summary>
-        /// 配置的设备，没有配置或找不到时取第一个
+        /// The configured device; the first one when none is configured or it is not found.
         /// </summary>
         public CallDev CallDev
         {
@@ -73,7 +73,7 @@ namespace wmclient
         }
 
         /// <summary>
-        /// "char"、"graph" 或空串
+        /// "char", "graph" or an empty string.
         /// </summary>
         public string getPrtType()
         {

@@ -116,6 +116,7 @@ namespace wmclient {
       _edtCustName = new TextBox();
       _edtPhone = new TextBox();
       _comboType = new ComboBox();
+      _comboType.BindingContext = new BindingContext();
       _comboAddr = new ComboBox();
 
       _edtRemark = new TextBox();

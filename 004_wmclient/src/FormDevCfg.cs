@@ -8,7 +8,8 @@ using Taldaria.Misc;
 namespace wmclient
 {
     /// <summary>
-    /// 来电设备设置：选择并绑定来电线路（其他线路解除绑定）和拨号位置，保存到配置，下次启动仍用该线路。
+    /// Call device setup: chooses and binds the caller-ID line (unbinding the others) and the dialing
+    /// location, and saves them to the settings, so the next start uses the same line.
     /// </summary>
     public class FormDevCfg : Form
     {
@@ -106,7 +107,7 @@ namespace wmclient
         }
 
         /// <summary>
-        /// 绑定指定线路（其他线路解除绑定），设置拨号位置，并保存到配置。
+        /// Binds the named line (unbinding the others), sets the dialing location and saves both.
         /// </summary>
         public static CallDev BindDevice(string devName, string location)
         {

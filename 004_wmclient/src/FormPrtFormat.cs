@@ -107,15 +107,15 @@ namespace wmclient
             if (_curIdx < 0)
                 return;
             DataRow row = _tbFmt.Rows[_curIdx];
-            if (!FmtText.Equals(row["fmt_cont"]))
-                row["fmt_cont"] = FmtText;
+            if (!FmtText.Equals(row[CommConst.FMT_CONT]))
+                row[CommConst.FMT_CONT] = FmtText;
         }
 
         private void cbName_Changed(object sender, EventArgs e)
         {
             storeText();
             _curIdx = _cbName.SelectedIndex;
-            FmtText = _curIdx < 0 ? "" : (string)_tbFmt.Rows[_curIdx]["fmt_cont"];
+            FmtText = _curIdx < 0 ? "" : (string)_tbFmt.Rows[_curIdx][CommConst.FMT_CONT];
         }
 
         /// <summary>

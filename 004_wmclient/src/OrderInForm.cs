@@ -99,7 +99,10 @@ namespace wmclient
             pnlType.Dock = DockStyle.Top;
             pnlType.Height = 124;
             pnlType.Controls.Add(_lvFoodType);
-            pnlType.Controls.Add(crtLabel("菜品类别", fontLab));
+            Label lblType = OrderOutForm.crtLable1("菜品类别");
+            lblType.Font = fontLab;
+            lblType.Dock = DockStyle.Top;
+            pnlType.Controls.Add(lblType);
 
             // Quantity and remark come as editable columns, typed before a dish is added.
             _tbMenu = ClientCtx.DEFAULT.CliComm.queryAny("menu_item", "select *, 1.0 as quantity, '' as remark from menu_item order by item_code");
@@ -120,12 +123,7 @@ namespace wmclient
             addMenuCol("price", "单价", true, 50).DefaultCellStyle.Format = "0.00";
             addMenuCol("quantity", "数量", false, 40);
             addMenuCol("remark", "备注", false, 60);
-            DataGridViewButtonColumn btnAdd = new DataGridViewButtonColumn();
-            btnAdd.Text = "添加";
-            btnAdd.HeaderText = "操作";
-            btnAdd.Name = "btncol";
-            btnAdd.UseColumnTextForButtonValue = true;
-            btnAdd.CellTemplate.Style.BackColor = Color.LightSalmon;
+            DataGridViewButtonColumn btnAdd = crtBtnCol("添加");
             btnAdd.FillWeight = 40;
             _gridMenu.Columns.Add(btnAdd);
             _gridMenu.DataSource = _menuView;
@@ -134,7 +132,9 @@ namespace wmclient
             _gridMenu.DataError += (s, e) => { e.ThrowException = false; };
             _gridMenu.Dock = DockStyle.Fill;
 
-            _lblMenu = crtLabel("全部", fontLab);
+            _lblMenu = OrderOutForm.crtLable1("全部");
+            _lblMenu.Font = fontLab;
+            _lblMenu.Dock = DockStyle.Top;
             _spCnt.Panel1.Controls.Add(_gridMenu);
             _spCnt.Panel1.Controls.Add(_lblMenu);
             _spCnt.Panel1.Controls.Add(pnlType);
@@ -143,13 +143,7 @@ namespace wmclient
             _gridItem = new TrGrid();
             _gridItem.Init(_srcItem, parent.DsFmt);
             _gridItem.InnerGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
-            DataGridViewButtonColumn btnDel = new DataGridViewButtonColumn();
-            btnDel.Text = "删除";
-            btnDel.HeaderText = "操作";
-            btnDel.Name = "btncol";
-            btnDel.UseColumnTextForButtonValue = true;
-            btnDel.CellTemplate.Style.BackColor = Color.LightSalmon;
-            _gridItem.InnerGrid.Columns.Add(btnDel);
+            _gridItem.InnerGrid.Columns.Add(crtBtnCol("删除"));
             _gridItem.InnerGrid.CellClick += new DataGridViewCellEventHandler(procCellDel);
             _gridItem.InnerGrid.Dock = DockStyle.Fill;
 
@@ -176,7 +170,10 @@ namespace wmclient
             pnlSum.Controls.Add(_edtRemark, 3, 1);
 
             _spCnt.Panel2.Controls.Add(_gridItem.InnerGrid);
-            _spCnt.Panel2.Controls.Add(crtLabel("点单明细", fontLab));
+            Label lblItem = OrderOutForm.crtLable1("点单明细");
+            lblItem.Font = fontLab;
+            lblItem.Dock = DockStyle.Top;
+            _spCnt.Panel2.Controls.Add(lblItem);
             _spCnt.Panel2.Controls.Add(pnlSum);
 
             object remark = ((DataRowView)_srcOrder.Current)["remark"];
@@ -193,14 +190,16 @@ namespace wmclient
             return btn;
         }
 
-        private static Label crtLabel(string text, Font font)
+        // The "操作" column of the menu and detail grids: one button per row.
+        private static DataGridViewButtonColumn crtBtnCol(string text)
         {
-            Label lbl = new Label();
-            lbl.Text = text;
-            lbl.Font = font;
-            lbl.TextAlign = ContentAlignment.MiddleLeft;
-            lbl.Dock = DockStyle.Top;
-            return lbl;
+            DataGridViewButtonColumn col = new DataGridViewButtonColumn();
+            col.Text = text;
+            col.HeaderText = "操作";
+            col.Name = "btncol";
+            col.UseColumnTextForButtonValue = true;
+            col.CellTemplate.Style.BackColor = Color.LightSalmon;
+            return col;
         }
 
         private static TextBox crtEdit(bool readOnly)

@@ -374,9 +374,10 @@ namespace wmclient
 		
 		public void Init3(DataRow order)
 		{
-			// Loading an existing order sets only the discount amount; the rate box is not derived
-			// from it here.
+			// Loading an existing order sets the discount amount and the payable from it; the rate box
+			// is not derived from it here.
 			AmtZk = (decimal)order["discount"];
+			AmtYse = AmtAll - AmtZk;
 			_pnlCust1.Init3(order);
 		}
 		

@@ -3,7 +3,7 @@ using Taldaria.Misc;
 namespace wmclient
 {
     /// <summary>
-    /// 来电设备的属性变化，经 XHMsgQueue 送到界面线程
+    /// A call device's property change, carried to the UI thread through XHMsgQueue.
     /// </summary>
     public class PhoneMsg
     {

@@ -5,7 +5,7 @@ using Taldaria.Misc;
 namespace wmclient
 {
     /// <summary>
-    /// 把日志显示在状态栏上；其它线程的日志转到界面线程显示。
+    /// Shows the log in the status bar; a line logged on another thread is shown through the UI thread.
     /// </summary>
     public class StatLblAppender : Appender
     {

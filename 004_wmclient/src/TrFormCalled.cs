@@ -7,21 +7,14 @@ using Taldaria.Misc;
 namespace wmclient
 {
     /// <summary>
-    /// 来电记录：列表和按日期、号码查询由框架完成；自定义功能（如"来电信息"）或双击为选中的记录打开来电窗口。
+    /// Call records: the framework lists them and queries by date and number; the custom function
+    /// ("来电信息") opens the incoming-call window for the selected record.
     /// </summary>
     public class TrFormCalled : TrForm1
     {
         public override void ShowForm()
         {
             base.ShowForm();
-            // 双击一条记录也打开来电窗口
-            MainGrid.InnerGrid.CellDoubleClick += (s, e) =>
-            {
-                if (e.RowIndex >= 0)
-                {
-                    ProcCommand(new TrCommand(this, "showcall", "custom"));
-                }
-            };
             ProcCommand(new TrCommand(this, "refresh", "refresh"));
         }
 

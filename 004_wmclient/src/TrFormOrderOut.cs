@@ -11,7 +11,8 @@ using Taldaria.Misc;
 namespace wmclient
 {
     /// <summary>
-    /// 外卖订单：新增和修改通过 OrderOutForm（菜品、合计、送餐客户和地址），"确定并审核"保存后再审核。
+    /// Takeout orders: add and edit go through OrderOutForm (dishes, totals, the customer and the
+    /// delivery address); "确定并审核" saves and then approves.
     /// </summary>
     public class TrFormOrderOut : TrForm3
     {
@@ -21,7 +22,7 @@ namespace wmclient
         }
 
         /// <summary>
-        /// 新建一张外卖单；phone 不为空时按该电话查找客户（来电下单用）。
+        /// Starts a new takeout order; with a phone, the customer is looked up by it (an order from a call).
         /// </summary>
         public void newOrder(string phone)
         {

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace wmclient
 {
     /// <summary>
-    /// 跨线程传递消息对象：pushMsg 存入并返回键值（随 WM_PHONE 发出），popMsg 按键值取出并删除。
+    /// Hands message objects across threads: pushMsg stores one and returns its key (sent with
+    /// WM_PHONE), popMsg takes it out by that key and removes it.
     /// </summary>
     public class XHMsgQueue
     {

@@ -18,6 +18,9 @@ namespace Taldaria.CustControls.KRBTabControl
             {
                 if (GetTabRect(i).Contains(e.Location))
                 {
+                    // Mono shows the next page only when it is selected before the closed one goes.
+                    if (i == SelectedIndex && i + 1 < TabPages.Count)
+                        SelectedIndex = i + 1;
                     TabPages.RemoveAt(i);
                     return;
                 }

@@ -65,6 +65,7 @@ namespace JulMar.Atapi
         public const string FIFO_VAR = "ATAPI_FIFO";
         private Thread _reader;
         private volatile bool _open;
+        private string _fifo;
 
         public TapiLine(string name) { Name = name; }
 
@@ -80,11 +81,12 @@ namespace JulMar.Atapi
         {
             if (_open) throw new InvalidOperationException("line already open");
             string fifo = Environment.GetEnvironmentVariable(FIFO_VAR);
-            _open = true;
-            if (String.IsNullOrEmpty(fifo)) return;
+            if (String.IsNullOrEmpty(fifo)) { _open = true; return; }
             // Read and write access: opening a FIFO so does not wait for a writer, and the line
-            // never sees end of file between two callers.
+            // never sees end of file between two callers. The line is open only once this succeeds.
             FileStream fs = new FileStream(fifo, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            _fifo = fifo;
+            _open = true;
             _reader = new Thread(() => readCalls(fs, fifo));
             _reader.IsBackground = true;
             _reader.Start();
@@ -97,8 +99,7 @@ namespace JulMar.Atapi
             if (_reader != null)
             {
                 // Wakes the reading thread, which then sees the line closed and ends.
-                string fifo = Environment.GetEnvironmentVariable(FIFO_VAR);
-                using (FileStream w = new FileStream(fifo, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                using (FileStream w = new FileStream(_fifo, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
                     w.WriteByte((byte)'\n');
                 _reader.Join(2000);
                 _reader = null;

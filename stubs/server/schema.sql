@@ -260,22 +260,3 @@ insert into print_format values ('in_order.fmt',
 实收：{amount}
 备注：{remark}
 ');
-insert into print_format values ('out_order.fmt',
-'[head]
-          外卖订单
-单号：{order_code}
-时间：{order_time}
-客户：{cust_id.text}
-电话：{phone_num}
-地址：{address.text}
---------------------------------
-菜品            单价  数量   金额
-[body]
-{food_code.text,-14}{price,6}{quantity,6}{amount,7}
-[tail]
---------------------------------
-合计：{amount_all}
-折扣：{discount}
-应收：{amount}
-备注：{remark}
-');

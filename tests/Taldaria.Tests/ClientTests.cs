@@ -14,7 +14,8 @@ using static Taldaria.Tests.TestEnv;
 namespace Taldaria.Tests
 {
     /// <summary>
-    /// The client shell (jobs 1, 15, 16) against the server on 127.0.0.1:9300 and an X display.
+    /// The client shell (login, start-up data, main window and its tabs, the init page, an incoming
+    /// call) against the server on 127.0.0.1:WMSERVER_PORT and an X display.
     /// </summary>
     public class ClientTests
     {
@@ -27,15 +28,8 @@ namespace Taldaria.Tests
             UseConfig();
             EnsureLog();
             new FormLogin().Login("admin", "admin");
-            ClientCtx.DEFAULT.SysDataSet.Tables.Clear();
             RunInit();
             _started = true;
-        }
-
-        static void RunInit()
-        {
-            Type prog = typeof(FormMain).Assembly.GetType("wmclient.Program");
-            prog.GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
         static KRBTabControl Tabs(FormMain f)
@@ -50,14 +44,12 @@ namespace Taldaria.Tests
             Exp e = Assert.Throws<Exp>(() => new FormLogin().Login("admin", "wrong"));
             Assert.Equal("用户名或密码错误", e.Message);
             new FormLogin().Login("admin", "admin");
-            Assert.NotNull(ClientCtx.DEFAULT.CliComm);
         }
 
         [Fact]
         public void Init_FillsSysDataSetAndSysInfo()
         {
             Start();
-            ClientCtx.DEFAULT.SysDataSet.Tables.Clear();
             RunInit();
             Assert.NotNull(ClientCtx.DEFAULT.SysDataSet.Tables["called"]);
             Assert.NotNull(ClientCtx.DEFAULT.SysDataSet.Tables["sys_selection"]);
@@ -121,7 +113,7 @@ namespace Taldaria.Tests
                     }
                 });
                 Assert.Equal(phone, (string)called.Rows[0]["phone_num"]);
-                Assert.NotEmpty(shown);
+                Assert.Equal(new[] { "来电" }, shown);
             }
         }
     }

@@ -12,7 +12,8 @@ using static Taldaria.Tests.TestEnv;
 namespace Taldaria.Tests
 {
     /// <summary>
-    /// The transaction screens (jobs 2-7, 10, 12) through their form classes as FormMain opens them
+    /// The transaction screens (units, food types, menu items, remarks, customer types, customers,
+    /// cash lines, statistics) through their form classes as FormMain opens them
     /// (get_tran -> Init -> ShowForm -> ProcCommand), against the server on WMSERVER_PORT (9300).
     /// Insert and update go through the edit dialog's OK path (TrEditDlg.DoSave) without showing it.
     /// </summary>

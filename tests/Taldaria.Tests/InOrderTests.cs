@@ -14,7 +14,7 @@ using static Taldaria.Tests.TestEnv;
 namespace Taldaria.Tests
 {
     /// <summary>
-    /// In-store orders (GAPS job 8): OrderInForm's save, checkout through FormPos, void, receipts
+    /// In-store orders: OrderInForm's save, checkout through FormPos, void, receipts
     /// through TextPrint and the char printer, against the running server (WMSERVER_PORT, default
     /// 9300), on $DISPLAY. Modal dialogs are driven by a WinForms timer inside their loop.
     /// </summary>
@@ -192,36 +192,6 @@ namespace Taldaria.Tests
         }
 
         [Fact]
-        public void TextPrintFillsHeadBodyTail()
-        {
-            DataTable fmt = TextPrint.getTableFmt("in_order.fmt");
-            foreach (string s in new[] { "head", "body", "tail" })
-                Assert.Contains(fmt.Rows.Cast<DataRow>(), r => s.Equals(r["section"]));
-
-            DataTable own = fmt.Clone();
-            own.Rows.Add("head", "单号:{order_code,-6}|{order_time}");
-            own.Rows.Add("body", "{food_code.text}{amount,8}{nope}");
-            own.Rows.Add("tail", "合计:{amount_all}");
-            DataTable order = new DataTable("in_order");
-            order.Columns.Add("order_code", typeof(string));
-            order.Columns.Add("order_time", typeof(DateTime));
-            order.Columns.Add("amount_all", typeof(decimal));
-            order.Rows.Add("N1", new DateTime(2024, 5, 6, 7, 8, 9), 80m);
-            DataTable item = new DataTable("ino_item");
-            item.Columns.Add("food_code.text", typeof(string));
-            item.Columns.Add("amount", typeof(decimal));
-            item.Rows.Add("米饭", 40m);
-            StringWriter sw = new StringWriter();
-            TextPrint tp = new TextPrint(sw);
-            tp.PrintFmt(own, "head", order.Rows[0]);
-            tp.PrintFmt(own, "body", item.Rows[0]);
-            tp.PrintFmt(own, "tail", order.Rows[0]);
-            string text = sw.ToString();
-            tp.Close();
-            Assert.Equal("单号:N1    |2024-05-06 07:08\r\n米饭   40.00{nope}\r\n合计:80.00\r\n".Replace("\r\n", Environment.NewLine), text);
-        }
-
-        [Fact]
         public void PayAndPrintWritesReceiptThroughCharPrinterFile()
         {
             string file = Path.Combine(_dir, "lpt.txt");
@@ -265,8 +235,22 @@ namespace Taldaria.Tests
                     f.Init("in_order");
                     string text = f.FmtText;
                     Assert.Contains("[body]", text);
+                    f.FmtText = text + "谢谢惠顾" + RUN + "\n";
                     f.saveFmt();
-                    Assert.Equal(text, f.FmtText);
+                    try
+                    {
+                        // Reopened: the server's copy holds the new line.
+                        using (FormPrtFormat g = new FormPrtFormat())
+                        {
+                            g.Init("in_order");
+                            Assert.Contains("谢谢惠顾" + RUN, g.FmtText);
+                        }
+                    }
+                    finally
+                    {
+                        f.FmtText = text;
+                        f.saveFmt();
+                    }
                 }
             });
         }

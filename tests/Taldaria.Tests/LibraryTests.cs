@@ -181,6 +181,7 @@ namespace Taldaria.Tests
             srv.PropChanged += (s, e) => nums.Add(e.PropName + "=" + e.NewValue);
             srv.start();
             Socket c = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            Socket[] phones = new Socket[3];
             try
             {
                 for (int i = 0; ; i++)
@@ -200,12 +201,26 @@ namespace Taldaria.Tests
                 // A frame past Frame.MAX_FRAME_LEN drops the connection.
                 c.Send(new byte[] { 0x11, 1, 0, 0x10 });
                 Assert.Null(ReadN(c, 1));
+
+                // stop() with phones still connected closes each of them and the port.
+                for (int i = 0; i < phones.Length; i++)
+                {
+                    phones[i] = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    phones[i].Connect(IPAddress.Loopback, port);
+                    phones[i].Send(DevFrame(3, ""));
+                    Assert.NotNull(ReadN(phones[i], 4));
+                }
+                srv.stop();
+                foreach (Socket p in phones)
+                    Assert.Null(ReadN(p, 1));
+                Assert.Throws<SocketException>(() => new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp).Connect(IPAddress.Loopback, port));
             }
             finally
             {
                 c.Close();
-                for (int i = 0; i < 50 && srv.Services.Count > 0; i++) Thread.Sleep(100);
-                srv.stop();
+                foreach (Socket p in phones)
+                    if (p != null) p.Close();
+                if (srv.IsRunning) srv.stop();
             }
             Assert.False(srv.IsRunning);
         }
@@ -315,6 +330,8 @@ namespace Taldaria.Tests
 
             string nl = Environment.NewLine;
             Assert.Equal("\fab中" + nl + "文字" + nl + "xy" + nl, TxtUtils.WrapText("\fab中文字\nxy", 4));
+            // A wide character that would pass the width starts the next line.
+            Assert.Equal("A宫保鸡丁" + nl + "一份加辣" + nl, TxtUtils.WrapText("A宫保鸡丁一份加辣", 10));
         }
 
         [Fact]

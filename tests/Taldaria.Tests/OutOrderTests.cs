@@ -16,8 +16,7 @@ using static Taldaria.Tests.TestEnv;
 namespace Taldaria.Tests
 {
     /// <summary>
-    /// Takeout orders, incoming calls, call records and device setup (GAPS jobs 9, 11, 14, 15),
-    /// against the running server (port WMSERVER_PORT, default 9300), on $DISPLAY.
+    /// Takeout orders, call records and device setup, against the running server (port WMSERVER_PORT, default 9300), on $DISPLAY.
     /// The modal dialogs are driven from a WinForms timer running inside their message loop.
     /// </summary>
     public class OutOrderTests : IDisposable
@@ -31,16 +30,7 @@ namespace Taldaria.Tests
             LoginClient();
 
             if (ClientCtx.DEFAULT.SysDataSet.Tables["called"] == null)
-            {
-                TrPackage rsp = Call(new TrPackage("system", "cli_init"));
-                DataTable called = rsp.TranDataSet.Tables["called"];
-                DataTable sel = rsp.TranDataSet.Tables["sys_selection"];
-                rsp.TranDataSet.Tables.Remove(called);
-                rsp.TranDataSet.Tables.Remove(sel);
-                ClientCtx.DEFAULT.SysDataSet.Tables.Add(called);
-                ClientCtx.DEFAULT.SysDataSet.Tables.Add(sel);
-                ClientCtx.DEFAULT.PropSysInfo.readFromTb(rsp.TranDataSet.Tables["sysInfo"]);
-            }
+                RunInit();
             Seed();
         }
 
@@ -94,7 +84,10 @@ namespace Taldaria.Tests
                         Assert.Equal(phone, cp.PhoneNum);
                         cp.CustName = "新客户" + RUN;
                         cp.Address = "幸福路" + RUN + "号";
+                        cp.CustType = VIP;
                         AddItem(f, FOOD_A);
+                        f.DiscRate = 10;
+                        f.refreshSum();
                         Btn(f, "确定").PerformClick();
                     }, errors);
                     frm.newOrder(phone);
@@ -104,22 +97,45 @@ namespace Taldaria.Tests
                     Assert.Equal(0, (int)order["status"]);
                     Assert.Equal(phone, (string)order["phone_num"]);
                     Assert.Equal(20m, (decimal)order["amount_all"]);
+                    Assert.Equal(18m, (decimal)order["amount"]);
+                    string code = (string)order["order_code"];
 
-                    // The same phone again: the customer and the address come back.
-                    string name = null, addr = null;
+                    // The same phone again: the customer, their type and the address come back.
+                    string name = null, addr = null, type = null;
                     OnDialog<OrderOutForm>(f =>
                     {
                         CustPanel cp = Find<CustPanel>(f, x => true);
                         name = cp.CustName;
                         addr = cp.Address;
+                        type = cp.CustType;
                         Btn(f, "取消").PerformClick();
                     }, errors);
                     frm.newOrder(phone);
                     Assert.Empty(errors);
                     Assert.Equal("新客户" + RUN, name);
                     Assert.Equal("幸福路" + RUN + "号", addr);
+                    Assert.Equal(VIP, type);
                     // Cancel drops the new row.
                     Assert.Equal(rows + 1, frm.DsCnt.Tables["out_order"].Rows.Count);
+
+                    // 修改 shows the customer's own type and the discounted payable, and saves both.
+                    decimal payable = 0;
+                    TrBindingSrc src = frm.BindingSrcs[frm.MainTable];
+                    src.Position = src.Find("order_code", code);
+                    OnDialog<OrderOutForm>(f =>
+                    {
+                        type = Find<CustPanel>(f, x => true).CustType;
+                        payable = f.AmtYse;
+                        Btn(f, "确定").PerformClick();
+                    }, errors);
+                    frm.procUpdate();
+                    Assert.Empty(errors);
+                    Assert.Equal(VIP, type);
+                    Assert.Equal(18m, payable);
+                    Assert.Equal(18m, (decimal)Current(frm)["amount"]);
+                    TrPackage cust = new TrPackage("out_order", "get_cust_by_phone");
+                    cust.addObject("phone", phone);
+                    Assert.Equal(VIP, (string)Call(cust).TranDataSet.Tables["customer"].Rows[0]["cust_type"]);
                 }
             });
         }
@@ -165,36 +181,6 @@ namespace Taldaria.Tests
         }
 
         [Fact]
-        public void IncomingCallHeadsHistoryAndPopsFormCall()
-        {
-            string phone = NewPhone();
-            RunUi(() =>
-            {
-                var errors = new List<string>();
-                string shown = null;
-                FormMain main = new FormMain();
-                try
-                {
-                    OnDialog<FormCall>(f =>
-                    {
-                        shown = f.PhoneNum;
-                        Btn(f, "关闭").PerformClick();
-                    }, errors);
-                    main.procCallNum2(main, new PropChangeArgs(CallDev.PROP_CALL_NUM, String.Empty, phone));
-                    Assert.Empty(errors);
-                    Assert.Equal(phone, shown);
-                    DataTable called = ClientCtx.DEFAULT.SysDataSet.Tables["called"];
-                    Assert.Equal(phone, (string)called.Rows[0]["phone_num"]);
-                }
-                finally
-                {
-                    main.Dispose();
-                    Exp.LOG.Appenders.RemoveAll(a => a is StatLblAppender);
-                }
-            });
-        }
-
-        [Fact]
         public void CallRecordsListTheCallAndOpenFormCall()
         {
             string phone = NewPhone();
@@ -231,33 +217,22 @@ namespace Taldaria.Tests
         }
 
         [Fact]
-        public void DeviceBoundByFormDevCfgRaisesCallNumFromFifo()
+        public void DeviceChosenInFormDevCfgIsBoundAndSaved()
         {
             string fifo = Path.Combine(_dir, "atapi.fifo");
             Process.Start("mkfifo", fifo).WaitForExit();
             Environment.SetEnvironmentVariable("ATAPI_FIFO", fifo);
             CallDev dev = CallDevMng.DEFAULT.Devices[0];
-            string got = null;
-            var rang = new ManualResetEvent(false);
-            PropChangeHandler h = (s, a) =>
-            {
-                if (a.PropName == CallDev.PROP_CALL_NUM) { got = (string)a.NewValue; rang.Set(); }
-            };
-            dev.PropChanged += h;
             try
             {
                 FormDevCfg.BindDevice(dev.Name, "Default");
                 Assert.True(dev.Bound);
                 Assert.Same(dev, ClientConfig.DEFAULT.CallDev);
                 Assert.Equal(dev.Name, ClientConfig.DEFAULT.getConfig("device.name"));
-                using (StreamWriter w = new StreamWriter(new FileStream(fifo, FileMode.Open, FileAccess.Write, FileShare.ReadWrite)))
-                    w.WriteLine("13912345678");
-                Assert.True(rang.WaitOne(5000));
-                Assert.Equal("13912345678", got);
+                Assert.Equal("Default", ClientConfig.DEFAULT.getConfig("device.location"));
             }
             finally
             {
-                dev.PropChanged -= h;
                 dev.Bound = false;
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -129,9 +130,19 @@ namespace Taldaria.Tests
             Call(ClientCtx.DEFAULT.CliComm, tran, "insert", tb);
         }
 
+        // Program.Init, the program's own start-up data load, into an emptied SysDataSet.
+        public static void RunInit()
+        {
+            ClientCtx.DEFAULT.SysDataSet.Tables.Clear();
+            Type prog = typeof(FormMain).Assembly.GetType("wmclient.Program");
+            prog.GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
         // The menu of the order tests: two food types, the last dish takes no discount.
         public static readonly string TYPE1 = "T1" + RUN, TYPE2 = "T2" + RUN;
         public static readonly string FOOD_A = "A" + RUN, FOOD_B = "B" + RUN, FOOD_C = "C" + RUN;
+        // A customer type that is never the first of the list.
+        public static readonly string VIP = "V" + RUN;
         static bool _seeded;
 
         public static void Seed()
@@ -139,6 +150,7 @@ namespace Taldaria.Tests
             if (_seeded) return;
             Save("unit", "unit", "unit_code", "U" + RUN, "unit_name", "份");
             Save("cust_type", "cust_type", "type_code", "K" + RUN, "type_name", "普通" + RUN);
+            Save("cust_type", "cust_type", "type_code", VIP, "type_name", "会员" + RUN);
             Save("food_type", "food_type", "type_code", TYPE1, "type_name", "主食" + RUN);
             Save("food_type", "food_type", "type_code", TYPE2, "type_name", "饮料" + RUN);
             Save("menu", "menu_item", "item_code", FOOD_A, "item_name", "米饭" + RUN, "item_type", TYPE1,

@@ -33,13 +33,18 @@ namespace Taldaria.Client
             MainTable = (string)info[CommConst.TR_MAIN_TABLE];
             foreach (DataTable tb in cnt.Tables)
             {
-                // New rows start with 0 / "" rather than DBNull, so editors and casts can read them.
-                tb.TableNewRow += (s, e) => DataFuns.InitDataRow(e.Row);
+                tb.TableNewRow += new DataTableNewRowEventHandler(tb_TableNewRow);
                 // Only the main table keeps its key: child rows added together all start with key 0.
                 if (tb.TableName != MainTable)
                     tb.PrimaryKey = null;
                 BindingSrcs[tb.TableName] = new TrBindingSrc(tb, "");
             }
+        }
+
+        // New rows start with 0 / "" rather than DBNull, so editors and casts can read them.
+        private void tb_TableNewRow(object sender, DataTableNewRowEventArgs e)
+        {
+            DataFuns.InitDataRow(e.Row);
         }
 
         public DataTable MainTb
@@ -67,7 +72,7 @@ namespace Taldaria.Client
             {
                 ToolStripButton btn = new ToolStripButton((string)fun[CommConst.TR_TEXT]);
                 btn.Tag = fun;
-                btn.Click += toolBar_Click;
+                btn.Click += new EventHandler(toolBar_Click);
                 _toolBar.Items.Add(btn);
             }
             Controls.Add(_toolBar);

@@ -61,9 +61,14 @@ namespace Taldaria.Client
                 }
                 InnerGrid.Columns.Add(gcol);
             }
-            InnerGrid.CellFormatting += grid_CellFormatting;
-            InnerGrid.DataError += (s, e) => { e.ThrowException = false; };
+            InnerGrid.CellFormatting += new DataGridViewCellFormattingEventHandler(grid_CellFormatting);
+            InnerGrid.DataError += new DataGridViewDataErrorEventHandler(grid_DataError);
             InnerGrid.DataSource = src;
+        }
+
+        private void grid_DataError(object sender, DataGridViewDataErrorEventArgs e)
+        {
+            e.ThrowException = false;
         }
 
         // Shows a selection column's item_name and a foreign key's "X.text" instead of the code.

@@ -34,7 +34,7 @@ namespace Taldaria.Client
                 tb.AcceptChanges();
                 return;
             }
-            TrPackage req = new TrPackage(_form.TranCode, "$get_childtb");
+            TrPackage req = new TrPackage(_form.TranCode, CommConst.FUN_GET_CHILDTB);
             req.addObject(CommConst.TR_CHILDTB, tb.TableName);
             req.TranDataSet.Tables.Add(TrForm0.oneRowTable(master));
             TrPackage rsp = ClientCtx.DEFAULT.CliComm.callTran(req);

@@ -42,9 +42,9 @@ namespace Taldaria.Gui
             _lblName.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             Controls.Add(_combo);
             Controls.Add(_lblName);
-            _combo.KeyUp += combo_KeyUp;
-            _combo.SelectionChangeCommitted += combo_SelectionChangeCommitted;
-            _combo.Leave += combo_Leave;
+            _combo.KeyUp += new KeyEventHandler(combo_KeyUp);
+            _combo.SelectionChangeCommitted += new EventHandler(combo_SelectionChangeCommitted);
+            _combo.Leave += new EventHandler(combo_Leave);
         }
 
         public bool ShowName
@@ -95,7 +95,7 @@ namespace Taldaria.Gui
             try
             {
                 _combo.Items.Clear();
-                foreach (DataRow r in query("auto_comp", "actxt", txt).Rows)
+                foreach (DataRow r in query(CommConst.FUN_AUTO_COMPLETE, CommConst.AUTO_COMP_TEXT, txt).Rows)
                 {
                     string phone = r.Table.Columns.Contains("phone_num") ? " " + r["phone_num"] : "";
                     _combo.Items.Add(new Item { Row = r, Text = r[_keyCol] + " " + r[_nameCol] + phone });
@@ -141,7 +141,7 @@ namespace Taldaria.Gui
                 }
                 if (row == null)
                 {
-                    DataTable tb = query("get_by_key", "value", txt);
+                    DataTable tb = query(CommConst.FUN_GET_BY_KEY, CommConst.AUTO_COMP_VALUE, txt);
                     row = tb.Rows.Count > 0 ? tb.Rows[0] : null;
                 }
                 _lastKey = txt;

@@ -4,7 +4,7 @@ using System.Resources;
 namespace wmclient.Properties
 {
     /// <summary>
-    /// Resources.resx 中的图片
+    /// The images in Resources.resx.
     /// </summary>
     internal class Resources
     {
