@@ -24,6 +24,7 @@ namespace Taldaria.Tests
         public FormTests()
         {
             EnsureLog();
+            UseConfig();
             LoginClient();
         }
 
@@ -227,7 +228,7 @@ namespace Taldaria.Tests
 
         static void PaidInOrder(decimal amount)
         {
-            DataSet cnt = GetTran(ClientCtx.DEFAULT.CliComm, "in_order", CommConst.CM_TRAN_CNT);
+            DataSet cnt = GetTran("in_order", CommConst.CM_TRAN_CNT);
             DataTable order = cnt.Tables["in_order"].Clone();
             DataRow row = order.NewRow();
             DataFuns.InitDataRow(row);

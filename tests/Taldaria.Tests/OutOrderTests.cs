@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using Taldaria.Client;
 using Taldaria.Comm;
@@ -16,7 +15,8 @@ using static Taldaria.Tests.TestEnv;
 namespace Taldaria.Tests
 {
     /// <summary>
-    /// Takeout orders, call records and device setup, against the running server (port WMSERVER_PORT, default 9300), on $DISPLAY.
+    /// Takeout orders, call records and device setup, against the running server (port
+    /// WMSERVER_PORT, default 9300), on $DISPLAY.
     /// The modal dialogs are driven from a WinForms timer running inside their message loop.
     /// </summary>
     public class OutOrderTests : IDisposable

@@ -48,8 +48,9 @@ namespace Taldaria.Tests
             return dir;
         }
 
-        // A private settings file through WMCLIENT_CONFIG, keepalive off so no ping thread outlives
-        // a test: without dir a copy of the shipped wmclient.xml, with dir a minimal one in it.
+        // A private settings file through WMCLIENT_CONFIG, on the server's Port, keepalive off so no
+        // ping thread outlives a test: without dir a copy of the shipped wmclient.xml, with dir a
+        // minimal one in it.
         public static void UseConfig(string dir = null)
         {
             string cfg;
@@ -62,34 +63,19 @@ namespace Taldaria.Tests
             {
                 cfg = Path.Combine(dir, "wmclient.xml");
                 File.WriteAllText(cfg, "<?xml version=\"1.0\" encoding=\"utf-8\"?><config>" +
-                    "<server addr=\"127.0.0.1\" port=\"" + Port + "\" keepalive=\"false\" /><init show=\"false\" />" +
+                    "<server addr=\"127.0.0.1\" /><init show=\"false\" />" +
                     "<device name=\"\" location=\"\" /><printer type=\"\" port=\"\" name=\"\" /></config>");
             }
             Environment.SetEnvironmentVariable(ClientConfig.ENV_CONFIG, cfg);
             ClientConfig.DEFAULT.init();
+            ClientConfig.DEFAULT.setConfig("server.port", Port.ToString());
             ClientConfig.DEFAULT.setConfig("server.keepalive", "false");
         }
 
-        public static TrPackage LoginPkg(string password)
-        {
-            TrPackage req = new TrPackage("login", CommConst.FUN_CUSTOM_LOGIN);
-            req.addObject("user", "admin");
-            req.addObject("password", SecurityFuns.getMd5Hash(password));
-            return req;
-        }
-
-        // A new connection logged in as admin.
-        public static ClientComm Login()
-        {
-            ClientComm cc = new ClientComm("127.0.0.1", Port);
-            cc.callTran(LoginPkg("admin"));
-            return cc;
-        }
-
-        // Logs in as admin on the client context's connection.
+        // Logs in as admin through the login window's own call, on the server UseConfig set.
         public static void LoginClient()
         {
-            ClientCtx.DEFAULT.CliComm = Login();
+            new FormLogin().Login("admin", "admin");
         }
 
         // Through the client context's connection.
@@ -98,36 +84,30 @@ namespace Taldaria.Tests
             return ClientCtx.DEFAULT.CliComm.callTran(req);
         }
 
-        public static TrPackage Call(ClientComm cc, string tran, string fun, params DataTable[] tbs)
-        {
-            TrPackage req = new TrPackage(tran, fun);
-            foreach (DataTable tb in tbs)
-                req.TranDataSet.Tables.Add(tb);
-            return cc.callTran(req);
-        }
-
-        public static TrPackage GetTran(ClientComm cc, string code)
+        public static TrPackage GetTran(string code)
         {
             TrPackage req = new TrPackage("system", "get_tran");
             req.addObject(CommConst.CM_TRAN_CODE, code);
-            return cc.callTran(req);
+            return Call(req);
         }
 
-        public static DataSet GetTran(ClientComm cc, string code, string box)
+        public static DataSet GetTran(string code, string box)
         {
-            return (DataSet)GetTran(cc, code).getObject(box);
+            return (DataSet)GetTran(code).getObject(box);
         }
 
         // Inserts one row of table (column/value pairs) through tran, shaped by get_tran's cnt table.
         public static void Save(string tran, string table, params object[] kv)
         {
-            DataSet cnt = GetTran(ClientCtx.DEFAULT.CliComm, tran, CommConst.CM_TRAN_CNT);
+            DataSet cnt = GetTran(tran, CommConst.CM_TRAN_CNT);
             DataTable tb = cnt.Tables[table].Clone();
             DataRow row = tb.NewRow();
             for (int i = 0; i < kv.Length; i += 2)
                 row[(string)kv[i]] = kv[i + 1];
             tb.Rows.Add(row);
-            Call(ClientCtx.DEFAULT.CliComm, tran, "insert", tb);
+            TrPackage req = new TrPackage(tran, "insert");
+            req.TranDataSet.Tables.Add(tb);
+            Call(req);
         }
 
         // Program.Init, the program's own start-up data load, into an emptied SysDataSet.
@@ -165,7 +145,7 @@ namespace Taldaria.Tests
         // What FormMain.showTranForm does (get_tran -> Init -> ShowForm), on host or a new hidden window.
         public static T Open<T>(string code, T form, Form host = null) where T : TrForm0
         {
-            TrPackage rsp = GetTran(ClientCtx.DEFAULT.CliComm, code);
+            TrPackage rsp = GetTran(code);
             (host ?? new Form()).Controls.Add(form);
             form.Init((DataSet)rsp.getObject(CommConst.CM_TRAN_CNT), (DataSet)rsp.getObject(CommConst.CM_TRAN_FMT));
             form.Dock = DockStyle.Fill;
