@@ -54,6 +54,7 @@ namespace Taldaria.Device
                 if (value == null || value.Length == 0)
                 {
                     _tapiMng.LocationInformation.CurrentLocation = null;
+                    _currCallingLoc = String.Empty;
                     return;
                 }
                 CallingLocation[] locs = _tapiMng.LocationInformation.CallingLocations;
@@ -61,6 +62,7 @@ namespace Taldaria.Device
                     if (locs[i].Name.Equals(value))
                     {
                         _tapiMng.LocationInformation.CurrentLocation = locs[i];
+                        _currCallingLoc = value;
                         return;
                     }
             }

@@ -89,10 +89,10 @@ namespace Taldaria.Device
 
         public bool Open()
         {
-            // Share mode 0 asks for exclusive access, so this fails while another program holds
-            // the port. Both a null handle and INVALID_HANDLE_VALUE count as failure and leave
-            // iHandle at zero.
-            iHandle = CreateFile(strPort, 0x40000000, 0, 0, 0x03, 0, 0);
+            // Read and write access. Share mode 0 asks for exclusive access, so this fails while
+            // another program holds the port. Both a null handle and INVALID_HANDLE_VALUE count as
+            // failure and leave iHandle at zero.
+            iHandle = CreateFile(strPort, 0xC0000000, 0, 0, 0x03, 0, 0);
             if (iHandle == IntPtr.Zero || iHandle == INVALID_HANDLE_VALUE)
             {
                 iHandle = IntPtr.Zero;
@@ -126,7 +126,8 @@ namespace Taldaria.Device
             OVERLAPPED os = new OVERLAPPED();
             int nBytesWritten = 0;
             // arrayCopy throws if start plus len runs past the end of mybyte.
-            WriteFile(iHandle, arrayCopy(mybyte,start,len), len, ref nBytesWritten, ref os);
+            bool r = WriteFile(iHandle, arrayCopy(mybyte,start,len), len, ref nBytesWritten, ref os);
+            Exp.assertTrue(r && nBytesWritten == len, "写入失败");
         }
 
         private static Byte[] arrayCopy(byte[]buff,int start,int len)

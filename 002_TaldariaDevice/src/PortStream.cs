@@ -13,7 +13,7 @@ namespace Taldaria.Device
 
         public PortStream(String portName)
         {
-            _ctrl = new PortControl("\\.\\" + portName);
+            _ctrl = new PortControl("\\\\.\\" + portName);
             // Throws Exp naming the port when the handle cannot be opened, so a constructed stream
             // always starts with an open handle.
             if (!_ctrl.Open())

@@ -113,16 +113,24 @@ namespace Taldaria.Device
         public void stop()
         {
             Exp.LOG.Info("停止APP服务...");
-            // A copy: each stopped service removes itself from _trServices through OnServiceClose.
-            foreach (AppService svc in _trServices.ToArray())
+            // A copy, taken under the lock: each stopped service removes itself from _trServices
+            // through OnServiceClose, and the worker may add one meanwhile.
+            AppService[] svcs;
+            lock (this)
+            {
+                svcs = _trServices.ToArray();
+            }
+            foreach (AppService svc in svcs)
             {
                 svc.Stop();
             }
 
             // Stopping the listener makes the blocking AcceptSocket throw, and the catch then ends
-            // the worker. Join waits for that.
+            // the worker. Join waits for that. A worker that could not bind has already ended and
+            // cleared _listener.
             _stop = true;
-            _listener.Stop();
+            if (_listener != null)
+                _listener.Stop();
 
             _workThread.Join();
             _workThread = null;

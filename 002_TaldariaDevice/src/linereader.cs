@@ -114,7 +114,8 @@ namespace Taldaria.Device
             else
             {
                 // A partial break match followed by a different char is not a break. The matched
-                // chars go back into the text, e.g. "\rX" stores "\rX".
+                // chars go back into the text, e.g. "\rX" stores "\rX", and the char is tried again
+                // as the start of a break, so "\r\r\n" stores "\r" and ends the line.
                 if (_mp != 0)
                 {
                     for (int i = 0; i < _mp; ++i)
@@ -122,6 +123,8 @@ namespace Taldaria.Device
                         putChar1(_lineBreak[i]);
                     }
                     _mp = 0;
+                    putChar(c);
+                    return;
                 }
                 putChar1(c);
             }

@@ -19,24 +19,36 @@ namespace Taldaria.Misc
 
         public override void Enqueue(object obj)
         {
-            base.Enqueue(obj);
-            _event.Set();
+            lock (SyncRoot)
+            {
+                base.Enqueue(obj);
+                _event.Set();
+            }
         }
 
         /// <summary>
-        /// Blocks only when the queue is empty at the call; after each take the signal is cleared,
-        /// so the next empty-queue call waits for a fresh Enqueue.
+        /// Blocks while the queue is empty. The signal stays set while items remain, so each
+        /// waiting consumer wakes for one, and a consumer that finds the queue emptied by another
+        /// waits again.
         /// </summary>
         public override object Dequeue()
         {
-            if (this.Count == 0)
+            while (true)
             {
+                lock (SyncRoot)
+                {
+                    if (this.Count > 0)
+                    {
+                        object obj = base.Dequeue();
+                        if (this.Count > 0)
+                            _event.Set();
+                        else
+                            _event.Reset();
+                        return obj;
+                    }
+                }
                 _event.WaitOne();
             }
-
-            object obj = base.Dequeue();
-            _event.Reset();
-            return obj;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Taldaria.Misc
 
 
 		[DllImport("kernel32")]
-		public static extern int LoadLibrary(string librayName);
+		public static extern IntPtr LoadLibrary(string librayName);
 
 
 		/// <summary>

@@ -123,12 +123,14 @@ namespace Taldaria.Misc
             {
                 // Each segment is an XPath step from the previous node; the first match is reused
                 // and only missing ones are created, so with two existing <a> elements, "a/b" goes
-                // under the first.
+                // under the first. Empty segments are skipped, so an empty key gives _root.
                 string[] keys = key.Split('/');
 
                 XmlNode next = _root;
                 for (int i = 0; i < keys.Length; i++)
                 {
+                    if (keys[i].Equals(String.Empty))
+                        continue;
                     XmlNode nextnode = next.SelectSingleNode(keys[i]);
                     if (nextnode == null)
                     {
@@ -234,6 +236,9 @@ namespace Taldaria.Misc
                 XmlNode next = _root;
                 for (int i = 0; i < keys.Length; i++)
                 {
+                    // An empty parent (or segment) stays at _root.
+                    if (keys[i].Equals(String.Empty))
+                        continue;
                     XmlNode nextnode = next.SelectSingleNode(keys[i]);
                     if (nextnode == null)
                     {

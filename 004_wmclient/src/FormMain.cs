@@ -35,9 +35,6 @@ public partial class FormMain : Form {
         listBox1.DataSource = tlog;
         listBox1.DisplayMember = "phone_num";
         
-        CallDev cd = ClientConfig.DEFAULT.CallDev;
-        cd.PropChanged += new PropChangeHandler(procCallNum1);
-        
         statLblUser.Text = "用户名：" +
             ClientCtx.DEFAULT.PropSysInfo["user_name"] + "[" + 
             ClientCtx.DEFAULT.PropSysInfo["user_id"] + ":" + 
@@ -50,6 +47,8 @@ public partial class FormMain : Form {
         // Reading Handle here creates the window, so the handle exists before the device can raise
         // PropChanged.
         _handle = Handle;
+        CallDev cd = ClientConfig.DEFAULT.CallDev;
+        cd.PropChanged += new PropChangeHandler(procCallNum1);
 
 	    // getConfig must return non-null here; any value other than "false" shows the init page.
 	    string show=ClientConfig.DEFAULT.getConfig("init.show");
@@ -60,10 +59,9 @@ public partial class FormMain : Form {
 
     private void Form1_Load(object sender, EventArgs e) {
         if(ClientConfig.DEFAULT.getConfig("server.keepalive").Equals("true")) {
-		    // A background thread, so a failed logout (which skips the abort in
-		    // Form1_FormClosed) cannot keep the process alive after the window closes.
+		    // The thread is created as a foreground thread, so it keeps running until
+		    // Form1_FormClosed aborts it.
 		    _threadPing=new Thread(new ThreadStart(this.tm1_Tick));
-		    _threadPing.IsBackground=true;
 		    _threadPing.Start();
         }
     }
@@ -157,18 +155,18 @@ public partial class FormMain : Form {
     }
 
     /// <summary>
-    /// Logs out first, then stops the ping thread. If logout throws, the abort is skipped, but the
-    /// connection is still closed.
+    /// Logs out first, then stops the ping thread and closes the connection, also when the logout
+    /// throws.
     /// </summary>
     private void Form1_FormClosed(object sender, FormClosedEventArgs e) {
         try {
             TrPackage tpkg=new TrPackage("login", "logout");
             ClientCtx.DEFAULT.CliComm.callTran(tpkg);
-            if(_threadPing!=null)
-                _threadPing.Abort();
         } catch(Exception exp) {
             MessageBox.Show(exp.Message, "出错");
         }
+        if(_threadPing!=null)
+            _threadPing.Abort();
         ClientCtx.DEFAULT.CliComm.close();
     }
 
@@ -191,8 +189,8 @@ public partial class FormMain : Form {
     
     /// <summary>
     /// Loads the layout and content for the given code from the server before the form is shown. On
-    /// failure the error is shown and null is returned, so callers that call ProcCommand on the
-    /// result will throw.
+    /// failure the error is shown, a page already added is removed, and null is returned, so
+    /// callers check the result before calling ProcCommand.
     /// </summary>
     public TrForm0 showTranForm(string code, TrForm0 frm) {
         try {
@@ -221,6 +219,9 @@ public partial class FormMain : Form {
 
             return frm;
         } catch(Exception e) {
+            // page_remove disposes the page taken out here.
+            if(frm.Parent != null)
+                tabControl1.Controls.Remove(frm.Parent);
             MessageBox.Show(String.Format("装入交易[{0}]出错：{1}", code, e.Message),
                 "出错", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
@@ -234,12 +235,14 @@ public partial class FormMain : Form {
 
     public void menu_unit_Click(object sender, EventArgs e) {
         TrForm0 form = this.showTranForm("unit", new TrForm2());
-        form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
+        if(form != null)
+            form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
     }
     
     public void menu_food_type_click(object sender, EventArgs e) {
         TrForm0 form = this.showTranForm("food_type", new TrForm2());
-        form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
+        if(form != null)
+            form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
     }
     
     public void menu_food_menu_Click(object sender, EventArgs e) {
@@ -252,7 +255,8 @@ public partial class FormMain : Form {
     
     public void menu_comm_rmk_click(object sender, EventArgs e) {
         TrForm0 form = this.showTranForm("comm_rmk", new TrForm1());
-        form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
+        if(form != null)
+            form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
     }
 
     private void menu_customer_click(object sender, EventArgs e) {
@@ -261,7 +265,8 @@ public partial class FormMain : Form {
     
     public void menu_custtype_click(object sender, EventArgs e) {
         TrForm0 form = this.showTranForm("cust_type", new TrForm2());
-        form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
+        if(form != null)
+            form.ProcCommand(new TrCommand(form, "refresh", "refresh"));
     }
     
     private void btn_devcfg_click(object sender, EventArgs e) {

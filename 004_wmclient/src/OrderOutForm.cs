@@ -88,9 +88,7 @@ namespace wmclient
 		}
 		public decimal DiscRate
 		{
-			// The rate text is parsed as an integer, so a fractional rate such as 12.5, or the
-			// 2-decimal value written back by the amount handler, is not kept as typed when read.
-			get { return Convert.ToDecimal(MyConvert.toInt32(_edtZkl.Text)); }
+			get { return MyConvert.toDecimal(_edtZkl.Text); }
 			set { _edtZkl.Text = value.ToString(); }
 		}
 
@@ -374,10 +372,10 @@ namespace wmclient
 		
 		public void Init3(DataRow order)
 		{
-			// Loading an existing order sets the discount amount and the payable from it; the rate box
-			// is not derived from it here.
+			// Loading an existing order sets the discount amount; the rate and the payable are derived
+			// from it as when the amount is typed, so a later add or delete keeps the discount.
 			AmtZk = (decimal)order["discount"];
-			AmtYse = AmtAll - AmtZk;
+			_edtZke_LostFocus(this, EventArgs.Empty);
 			_pnlCust1.Init3(order);
 		}
 		

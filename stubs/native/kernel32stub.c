@@ -1,5 +1,5 @@
 /* Stand-in for kernel32's CreateFile/ReadFile/WriteFile/CloseHandle, as PortControl calls them,
- * over POSIX open/read/write/close. The port name loses PortStream's "\.\" prefix and is taken as
+ * over POSIX open/read/write/close. The port name loses PortStream's "\\.\" prefix and is taken as
  * a path on this machine (a file or a FIFO). A handle is the descriptor plus one, so that a valid
  * handle is never 0 and -1 stays INVALID_HANDLE_VALUE. */
 #include <fcntl.h>
@@ -14,9 +14,9 @@
 
 intptr_t CreateFile(const char *name, uint32_t access, int share, int sec, int disposition, int flags, int tmpl)
 {
-    if (strncmp(name, "\\.\\", 3) == 0)
-        name += 3;
-    int mode = (access & GENERIC_READ) && (access & GENERIC_WRITE) ? O_RDWR
+    if (strncmp(name, "\\\\.\\", 4) == 0)
+        name += 4;
+    int mode = (access & GENERIC_READ) && (access & GENERIC_WRITE) ? O_RDWR | O_APPEND
              : (access & GENERIC_WRITE) ? O_WRONLY | O_APPEND : O_RDONLY;
     if (disposition == CREATE_ALWAYS || disposition == OPEN_ALWAYS)
         mode |= O_CREAT;

@@ -68,7 +68,44 @@ namespace Taldaria.Tests
                 Assert.Empty(boxes);
                 Assert.Equal("unit", frm.TranCode);
                 Assert.Same(frm.Parent, Tabs(f).SelectedTab);
+
+                // With the server unreachable the menu shows the error and adds no page.
+                int pages = Tabs(f).TabPages.Count;
+                ClientComm live = ClientCtx.DEFAULT.CliComm;
+                ClientCtx.DEFAULT.CliComm = new ClientComm("127.0.0.1", 1);
+                try { boxes = ClosingDialogs(() => f.menu_unit_Click(null, null)); }
+                finally { ClientCtx.DEFAULT.CliComm = live; }
+                Assert.Equal(new[] { "出错" }, boxes);
+                Assert.Equal(pages, Tabs(f).TabPages.Count);
             }
+        }
+
+        [Fact]
+        public void Close_StopsKeepaliveEvenWhenLogoutFails()
+        {
+            Start();
+            ClientConfig.DEFAULT.setConfig("server.keepalive", "true");
+            ClientComm live = ClientCtx.DEFAULT.CliComm;
+            Thread ping = null;
+            List<string> boxes;
+            try
+            {
+                FormMain f = new FormMain();
+                f.Show();
+                ping = (Thread)typeof(FormMain).GetField("_threadPing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                ClientCtx.DEFAULT.CliComm = new ClientComm("127.0.0.1", 1);
+                boxes = ClosingDialogs(() => f.Close());
+            }
+            finally
+            {
+                ClientCtx.DEFAULT.CliComm = live;
+                ClientConfig.DEFAULT.setConfig("server.keepalive", "false");
+                Exp.LOG.Appenders.RemoveAll(a => a is StatLblAppender);
+            }
+            Assert.Equal(new[] { "出错" }, boxes);
+            bool ended = ping.Join(5000);
+            if (!ended) ping.Abort();
+            Assert.True(ended);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -30,7 +31,7 @@ namespace Taldaria.Tests
 
         public void Dispose() { Directory.Delete(_dir, true); }
 
-        // Every column type DataExtend writes; rows Unchanged, Modified, Deleted, Added.
+        // Every column type DataExtend writes; rows Unchanged, Modified (its key too), Deleted, Added.
         static DataTable MakeTable()
         {
             DataTable tb = new DataTable("t");
@@ -43,9 +44,11 @@ namespace Taldaria.Tests
             for (int i = 1; i <= 3; i++)
                 tb.Rows.Add(i, " a b " + i, 12.5m * i, T0, i == 1, 1L << 40, (short)i, (byte)i);
             tb.AcceptChanges();
+            tb.Rows[1][0] = 20;
             tb.Rows[1][1] = "改";
             tb.Rows[2].Delete();
-            tb.Rows.Add(4, "新", DBNull.Value, T0, false, 0L, (short)4, (byte)4);
+            // A new row with the deleted row's key.
+            tb.Rows.Add(3, "新", DBNull.Value, T0, false, 0L, (short)4, (byte)4);
             return tb;
         }
 
@@ -58,9 +61,10 @@ namespace Taldaria.Tests
             for (int i = 0; i < exp.Rows.Count; i++)
             {
                 Assert.Equal(exp.Rows[i].RowState, tb.Rows[i].RowState);
-                DataRowVersion v = exp.Rows[i].RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
-                for (int c = 0; c < exp.Columns.Count; c++)
-                    Assert.Equal(exp.Rows[i][c, v], tb.Rows[i][c, v]);
+                foreach (DataRowVersion v in new[] { DataRowVersion.Original, DataRowVersion.Current })
+                    if (exp.Rows[i].HasVersion(v))
+                        for (int c = 0; c < exp.Columns.Count; c++)
+                            Assert.Equal(exp.Rows[i][c, v], tb.Rows[i][c, v]);
             }
         }
 
@@ -86,6 +90,10 @@ namespace Taldaria.Tests
                 Assert.Equal(vals[i], back.getObject("v" + i));
             CheckTable(((DataSet)back.getObject("ds")).Tables["t"]);
             CheckTable((DataTable)back.getObject("tb"));
+            CheckTable(back.TranDataSet.Tables["t"]);
+            // After clear() the package has no DataSet until it reads one.
+            back.clear();
+            back.fromXml(doc);
             CheckTable(back.TranDataSet.Tables["t"]);
         }
 
@@ -137,6 +145,10 @@ namespace Taldaria.Tests
                 Array.Resize(ref read, data.Length);
                 Assert.Equal(data, read);
 
+                // A zero-length frame has no buffer, and its stream reads nothing.
+                new Comm.Comm(c).sendFrame(new CommFrame { _type = CommConst.TYPE_TRAN_REQ });
+                Assert.Equal(0, new CommBuffStream(new Comm.Comm(s).recvFreameExp()._buff).Read(read, 0, 10));
+
                 // A frame past MAX_FRAME_SIZE, then a closed peer.
                 byte[] head = new byte[5];
                 head[0] = CommConst.TYPE_TRAN_REQ;
@@ -168,6 +180,16 @@ namespace Taldaria.Tests
             return f;
         }
 
+        // Connects once the server listens on port, then PING gets PONG.
+        static void ConnectAndPing(Socket c, short port)
+        {
+            for (int i = 0; ; i++)
+                try { c.Connect(IPAddress.Loopback, port); break; }
+                catch (SocketException) { if (i > 50) throw; Thread.Sleep(100); }
+            c.Send(DevFrame(3, ""));
+            Assert.Equal(new byte[] { 0x41, 0, 0, 0 }, ReadN(c, 4));
+        }
+
         [Fact]
         public void AppServerPingAndCall()
         {
@@ -184,11 +206,7 @@ namespace Taldaria.Tests
             Socket[] phones = new Socket[3];
             try
             {
-                for (int i = 0; ; i++)
-                    try { c.Connect(IPAddress.Loopback, port); break; }
-                    catch (SocketException) { if (i > 50) throw; Thread.Sleep(100); }
-                c.Send(DevFrame(3, ""));
-                Assert.Equal(new byte[] { 0x41, 0, 0, 0 }, ReadN(c, 4));
+                ConnectAndPing(c, port);
 
                 c.Send(DevFrame(1, "<tran code=\"call\" numb=\"13912345678\" name=\"张三\"/>"));
                 byte[] head = ReadN(c, 4);
@@ -223,6 +241,25 @@ namespace Taldaria.Tests
                 if (srv.IsRunning) srv.stop();
             }
             Assert.False(srv.IsRunning);
+
+            // A port in use ends the worker at once; stop() still clears it, so start() runs again.
+            TcpListener busy = new TcpListener(IPAddress.Loopback, port);
+            busy.Start();
+            srv.start();
+            srv.wait();
+            busy.Stop();
+            srv.stop();
+            srv.start();
+            c = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            try
+            {
+                ConnectAndPing(c, port);
+            }
+            finally
+            {
+                c.Close();
+                srv.stop();
+            }
         }
 
         static void WriteFifo(string fifo, string line)
@@ -275,7 +312,8 @@ namespace Taldaria.Tests
             PropChangeHandler h = (s, e) => sb.Append(e.PropName).Append('=').Append(e.NewValue).Append(';');
             ModemPort modem = new ModemPort("/dev/ttyS90");
             modem.PropChange += h;
-            Feed(modem, "OK\r\nRING\r\nDATE = 1214\r\nNMBR = 13912345678\r\nNMBR = 0571\r");
+            // A stray "\r" before the break still ends the DATE line.
+            Feed(modem, "OK\r\nRING\r\nDATE = 1214\r\r\nNMBR = 13912345678\r\nNMBR = 0571\r");
             Assert.Equal("ring=;call_num=13912345678;", sb.ToString());
 
             sb.Length = 0;
@@ -296,6 +334,9 @@ namespace Taldaria.Tests
             using (StreamWriter w = new StreamWriter(new PortStream(path), new UTF8Encoding(false)))
                 w.Write("收据 No.1\n");
             Assert.Equal("收据 No.1\n", File.ReadAllText(path));
+            byte[] buf = new byte[64];
+            using (PortStream ps = new PortStream(path))
+                Assert.Equal("收据 No.1\n", Encoding.UTF8.GetString(buf, 0, ps.Read(buf, 0, buf.Length)));
             Assert.Throws<Exp>(() => new PortStream(Path.Combine(_dir, "nodir", "x")));
         }
 
@@ -332,6 +373,32 @@ namespace Taldaria.Tests
             Assert.Equal("\fab中" + nl + "文字" + nl + "xy" + nl, TxtUtils.WrapText("\fab中文字\nxy", 4));
             // A wide character that would pass the width starts the next line.
             Assert.Equal("A宫保鸡丁" + nl + "一份加辣" + nl, TxtUtils.WrapText("A宫保鸡丁一份加辣", 10));
+        }
+
+        [Fact]
+        public void SyncQueueFeedsTwoConsumers()
+        {
+            const int N = 20000;
+            SyncQueue q = new SyncQueue();
+            ConcurrentBag<object> got = new ConcurrentBag<object>();
+            ConcurrentBag<Exception> errors = new ConcurrentBag<Exception>();
+            Thread[] consumers = new Thread[2];
+            for (int t = 0; t < consumers.Length; t++)
+            {
+                consumers[t] = new Thread(() =>
+                {
+                    try { for (int i = 0; i < N / 2; i++) got.Add(q.Dequeue()); }
+                    catch (Exception e) { errors.Add(e); }
+                });
+                consumers[t].IsBackground = true;
+                consumers[t].Start();
+            }
+            for (int i = 0; i < N; i++)
+                q.Enqueue(i);
+            foreach (Thread t in consumers)
+                Assert.True(t.Join(10000));
+            Assert.Empty(errors);
+            Assert.Equal(Enumerable.Range(0, N), got.Cast<int>().OrderBy(i => i));
         }
 
         [Fact]

@@ -118,21 +118,25 @@ namespace Taldaria.Tests
                     // Cancel drops the new row.
                     Assert.Equal(rows + 1, frm.DsCnt.Tables["out_order"].Rows.Count);
 
-                    // 修改 shows the customer's own type and the discounted payable, and saves both.
-                    decimal payable = 0;
+                    // 修改 shows the customer's own type and the discounted payable, and saves both;
+                    // a dish added there takes the order's discount rate.
+                    decimal payable = 0, added = 0;
                     TrBindingSrc src = frm.BindingSrcs[frm.MainTable];
                     src.Position = src.Find("order_code", code);
                     OnDialog<OrderOutForm>(f =>
                     {
                         type = Find<CustPanel>(f, x => true).CustType;
                         payable = f.AmtYse;
+                        AddItem(f, FOOD_A);
+                        added = f.AmtYse;
                         Btn(f, "确定").PerformClick();
                     }, errors);
                     frm.procUpdate();
                     Assert.Empty(errors);
                     Assert.Equal(VIP, type);
                     Assert.Equal(18m, payable);
-                    Assert.Equal(18m, (decimal)Current(frm)["amount"]);
+                    Assert.Equal(36m, added);
+                    Assert.Equal(36m, (decimal)Current(frm)["amount"]);
                     TrPackage cust = new TrPackage("out_order", "get_cust_by_phone");
                     cust.addObject("phone", phone);
                     Assert.Equal(VIP, (string)Call(cust).TranDataSet.Tables["customer"].Rows[0]["cust_type"]);
@@ -158,7 +162,7 @@ namespace Taldaria.Tests
                         AddItem(f, FOOD_A);
                         AddItem(f, FOOD_B);   // 30, type 2
                         AddItem(f, FOOD_C);   // 10, type 2, no discount
-                        f.DiscRate = 10;
+                        f.DiscRate = 12.5m;
                         f.refreshSum();
                         all = f.AmtAll; bdz = f.AmtBdz; zk = f.AmtZk; ys = f.AmtYse;
                         Btn(f, "确定并审核").PerformClick();
@@ -167,14 +171,14 @@ namespace Taldaria.Tests
                     Assert.Empty(errors);
                     Assert.Equal(80m, all);
                     Assert.Equal(10m, bdz);
-                    Assert.Equal(7m, zk);
-                    Assert.Equal(73m, ys);
+                    Assert.Equal(8.75m, zk);
+                    Assert.Equal(71.25m, ys);
                     DataRow order = Current(frm);
                     Assert.Equal(1, (int)order["status"]);
                     Assert.Equal(80m, (decimal)order["amount_all"]);
                     Assert.Equal(10m, (decimal)order["amount_nd"]);
-                    Assert.Equal(7m, (decimal)order["discount"]);
-                    Assert.Equal(73m, (decimal)order["amount"]);
+                    Assert.Equal(8.75m, (decimal)order["discount"]);
+                    Assert.Equal(71.25m, (decimal)order["amount"]);
                     Assert.Equal(4, frm.DsCnt.Tables["outo_item"].Rows.Count);
                 }
             });
@@ -230,6 +234,7 @@ namespace Taldaria.Tests
                 Assert.Same(dev, ClientConfig.DEFAULT.CallDev);
                 Assert.Equal(dev.Name, ClientConfig.DEFAULT.getConfig("device.name"));
                 Assert.Equal("Default", ClientConfig.DEFAULT.getConfig("device.location"));
+                Assert.Equal("Default", CallDevMng.DEFAULT.CurrCallingLoc);
             }
             finally
             {

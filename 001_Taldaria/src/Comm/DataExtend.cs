@@ -42,6 +42,7 @@ namespace Taldaria.Comm
         public const string TABLES = "tbs";
         public const string TABLE = "tb";
         public const string DATASET = "ds";
+        public const string ORIGINAL = "o";
 
         /// <summary>
         /// The two maps must stay exact inverses. A new column type also needs entries in getTypeOf
@@ -205,12 +206,22 @@ namespace Taldaria.Comm
                         //行状态属性
                         relem.SetAttribute(STATE, row.RowState.ToString());
 
-                        for (int col = 0; col < tb.Columns.Count; col++)
+                        // A modified row also sends its original values, in an ORIGINAL element
+                        // after the current ones, so the reader restores both versions.
+                        int cells = row.RowState == DataRowState.Modified ? 2 * tb.Columns.Count : tb.Columns.Count;
+                        XmlElement vparent = relem;
+                        for (int cell = 0; cell < cells; cell++)
                         {
+                            int col = cell % tb.Columns.Count;
+                            if (cell == tb.Columns.Count)
+                            {
+                                vparent = relem.OwnerDocument.CreateElement(ORIGINAL);
+                                relem.AppendChild(vparent);
+                            }
                             Object objVal;
                             // A deleted row has no current version, so reading row[col] would
                             // throw. Its original values are sent instead.
-                            if (row.RowState == DataRowState.Deleted)
+                            if (row.RowState == DataRowState.Deleted || vparent != relem)
                                 objVal = row[col, DataRowVersion.Original];
                             else
                                 objVal = row[col];
@@ -218,7 +229,7 @@ namespace Taldaria.Comm
                             // One element is written per column in column order. ReadFromXml
                             // assigns by position, so both sides must keep the same column order.
                             XmlElement velem = relem.OwnerDocument.CreateElement(VAL);
-                            relem.AppendChild(velem);
+                            vparent.AppendChild(velem);
                             //按类型输出值及类型
                             switch (objVal.GetType().FullName)
                             {
@@ -265,6 +276,8 @@ namespace Taldaria.Comm
         {
             //保存表的rowstate，代后面的行add之后按此状态修改
             List<DataRowState> states = new List<DataRowState>();
+            // The current values of modified rows, set after AcceptChanges.
+            List<object[]> currents = new List<object[]>();
 
             // 读取表名称，描述
             tb.TableName = elem.GetAttribute(NAME);
@@ -308,6 +321,9 @@ namespace Taldaria.Comm
             }
 
             //读取所有行
+            // Key constraints wait for EndLoadData, after the row states are set, so a deleted
+            // row and a new row with the same key can both be read.
+            tb.BeginLoadData();
             XmlElement rseselem = (XmlElement)elem.SelectSingleNode(ROWS);
             int rsc = 0;
             XmlNodeList rlist = rseselem.SelectNodes(ROW);
@@ -319,9 +335,17 @@ namespace Taldaria.Comm
                 states.Add(parseRowState(relem.GetAttribute(STATE)));
                 //读取所有值
                 int ccc = 0;
-                XmlNodeList vlist = relem.SelectNodes(VAL);
+                // A modified row's ORIGINAL values follow its current ones and take their place,
+                // so the row is added with its originals; the current ones are set again below.
+                object[] current = null;
+                XmlNodeList vlist = relem.SelectNodes(VAL + "|" + ORIGINAL + "/" + VAL);
                 foreach (XmlElement velem in vlist)
                 {
+                    if (ccc == tb.Columns.Count)
+                    {
+                        current = row.ItemArray;
+                        ccc = 0;
+                    }
                     Object value;
                     string isnull = velem.GetAttribute("null");
                     // Null is flagged by an attribute, not by text, so an empty string and DBNull
@@ -374,6 +398,7 @@ namespace Taldaria.Comm
                 }
                 //保存行到表
                 tb.Rows.Add(row);
+                currents.Add(current);
                 rsc++;
             }
             // 改变所有行的状态
@@ -396,10 +421,14 @@ namespace Taldaria.Comm
                     case DataRowState.Detached:
                         throw new Exp("不支持DETACHED状态");
                     case DataRowState.Modified:
-                        tb.Rows[n].SetModified();
+                        if (currents[n] != null)
+                            tb.Rows[n].ItemArray = currents[n];
+                        else
+                            tb.Rows[n].SetModified();
                         break;
                 }
             }
+            tb.EndLoadData();
         }
 
         /// <summary>

@@ -206,9 +206,10 @@ namespace Taldaria.Comm
                 XmlElement dselem = (XmlElement)root.SelectSingleNode("dataset");
                 if (dselem != null)
                 {
-                    // Tables are added to whatever _ds already holds, so a table name already
-                    // present in it will clash.
-                    DataExtend.ReadFromXml(_ds, dselem);
+                    // Tables are added to whatever TranDataSet already holds (a fresh set after
+                    // the server-side constructor or clear), so a table name already present in
+                    // it will clash.
+                    DataExtend.ReadFromXml(TranDataSet, dselem);
                 }
             }
         }

@@ -207,7 +207,7 @@ namespace Taldaria.Comm
         public const string CM_BOOL = @"bool";
         public const string CM_DATETIME_FORMAT = @"yyyy-MM-dd HH:mm:ss";
         public const string CM_DATE_FORMAT = @"yyyy-MM-dd";
-        public const string CM_TIME_FORMAT = @"hh:mm:ss";
+        public const string CM_TIME_FORMAT = @"HH:mm:ss";
         public const string CM_REQUEST = @"request";
         public const string CM_RESPONSE = @"response";
         public const string CM_BOX = @"box";
@@ -862,7 +862,8 @@ namespace Taldaria.Comm
         public override bool CanRead
         {
             get { 
-                if (_start < _buff.LengthSelf)
+                // A zero-length frame has no buffer, and reads nothing.
+                if (_buff != null && _start < _buff.LengthSelf)
                 {
                     return true;
                 }
