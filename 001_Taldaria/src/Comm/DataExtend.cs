@@ -220,8 +220,9 @@ namespace Taldaria.Comm
                             }
                             Object objVal;
                             // A deleted row has no current version, so reading row[col] would
-                            // throw. Its original values are sent instead.
-                            if (row.RowState == DataRowState.Deleted || vparent != relem)
+                            // throw. Its original values are sent instead, as are a modified row's
+                            // second run of cells.
+                            if (row.RowState == DataRowState.Deleted || cell >= tb.Columns.Count)
                                 objVal = row[col, DataRowVersion.Original];
                             else
                                 objVal = row[col];
