@@ -5,7 +5,7 @@
 # chosen in 来电设备).
 set -e
 cd "$(dirname "$0")"
-EXE=004_wmclient/bin/Debug/wmclient.exe
+EXE=wmclient/bin/Debug/wmclient.exe
 if [ ! -f "$EXE" ] || [ ! -f stubs/server/bin/Debug/wmserver.exe ]; then
     flock /tmp/build.lock dotnet build Taldaria.slnx
 fi
