@@ -335,17 +335,17 @@ namespace Taldaria.Comm
                 //保存行的状态
                 states.Add(parseRowState(relem.GetAttribute(STATE)));
                 //读取所有值
-                int ccc = 0;
+                int col = 0;
                 // A modified row's ORIGINAL values follow its current ones and take their place,
                 // so the row is added with its originals; the current ones are set again below.
                 object[] current = null;
                 XmlNodeList vlist = relem.SelectNodes(VAL + "|" + ORIGINAL + "/" + VAL);
                 foreach (XmlElement velem in vlist)
                 {
-                    if (ccc == tb.Columns.Count)
+                    if (col == tb.Columns.Count)
                     {
                         current = row.ItemArray;
-                        ccc = 0;
+                        col = 0;
                     }
                     Object value;
                     string isnull = velem.GetAttribute("null");
@@ -359,7 +359,7 @@ namespace Taldaria.Comm
                     {
                         string val = velem.InnerText.Trim();
                         //根据列的类型把值转换为对象
-                        switch (tb.Columns[ccc].DataType.FullName)
+                        switch (tb.Columns[col].DataType.FullName)
                         {
                             case "System.Byte":
                                 value = byte.Parse(val);
@@ -390,12 +390,12 @@ namespace Taldaria.Comm
                             case "System.Byte[]":
                                 throw new Exp("功能未实现");
                             default:
-                                throw new Exp(string.Format("未知数据类型[{0}]", tb.Columns[ccc].DataType.FullName));
+                                throw new Exp(string.Format("未知数据类型[{0}]", tb.Columns[col].DataType.FullName));
                         }
                     }
                     //把值赋给行的列
-                    row[ccc] = value;
-                    ccc++;
+                    row[col] = value;
+                    col++;
                 }
                 //保存行到表
                 tb.Rows.Add(row);
@@ -491,8 +491,7 @@ namespace Taldaria.Comm
         public static DataTable MyTableCopy(DataTable tb)
         {
             string xml = toXmlString(tb); // 调用序列化方法把datatable转换成xml
-            DataTable dt = fromXmlString(xml);
-            return dt;
+            return fromXmlString(xml);
         }
     }
 }

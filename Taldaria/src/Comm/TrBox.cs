@@ -160,8 +160,7 @@ namespace Taldaria.Comm
                         _box[name] = tb;
                         break;
                     case "bytes":
-                        byte[] field_val = Convert.FromBase64String(felem.InnerText);
-                        _box[name] = field_val;
+                        _box[name] = Convert.FromBase64String(felem.InnerText);
                         break;
                     case "bool":
                         // A non-numeric value such as "true" makes int.Parse throw.
@@ -182,7 +181,7 @@ namespace Taldaria.Comm
                 // serialized by toXml.
                 if( ! item.Key.StartsWith("$"))
                 {
-                    sb.Append(item.Key.ToString());
+                    sb.Append(item.Key);
                     sb.Append(':');
                     sb.AppendLine(item.Value.ToString());
                 }

@@ -253,8 +253,8 @@ namespace Taldaria.Comm
         public const byte TYPE_BINEND = 14;
         public const byte TYPE_FILE = 30;
 
-        public const byte OPT_TRUE = (byte)1;
-        public const byte OPT_FALSE = (byte)0;
+        public const byte OPT_TRUE = 1;
+        public const byte OPT_FALSE = 0;
 
         // 选项定义
         public const string OPT_CODE = "opt_code";
@@ -942,7 +942,7 @@ namespace Taldaria.Comm
         {
             // 发送帧头
             byte[] head = new byte[5];
-            head[0] = (byte)frm._type;
+            head[0] = frm._type;
 
             byte[] len = BitConverter.GetBytes(frm.Length);
             head[1] = len[0];
