@@ -16,7 +16,7 @@ namespace Taldaria.Device
         private List<CallDev> _devices;
         //TAPI管理器
         protected TapiManager _tapiMng;
-        private bool _bDispose;
+        private bool _bInitialized;
         private String _currCallingLoc;
         private CallDevMng()
         {
@@ -115,7 +115,7 @@ namespace Taldaria.Device
                 }
             }
             // Marks the manager as initialised. Close does nothing until this is set.
-            _bDispose = true;
+            _bInitialized = true;
         }
 
         /// <summary>
@@ -131,13 +131,13 @@ namespace Taldaria.Device
         void dev_PropChanged(object sender, PropChangeArgs args)
         {
             // A removed line drops out of the list, so getDevice no longer finds it.
-            if (args.PropName.Equals("remove"))
+            if (args.PropName.Equals(CallDev.PROP_REMOVE))
                 _devices.Remove((CallDev)sender);
         }
 
         public void Close()
         {
-            if (!_bDispose) return;
+            if (!_bInitialized) return;
             // BoundDevs returns an array copy, so unbinding here cannot change the collection
             // being looped over.
             foreach (CallDev dev in BoundDevs)
@@ -146,7 +146,7 @@ namespace Taldaria.Device
             _devices.Clear();
             // After Close the getter returns null rather than an empty string.
             _currCallingLoc = null;
-            _bDispose = false;
+            _bInitialized = false;
         }
     }
 }

@@ -127,13 +127,13 @@ namespace Taldaria.Device
                                           if (frame._len <= 0)
                                                 throw new Exp("帧长度错");
 
-                                          string zBuff = Encoding.UTF8.GetString(frame._buff);
+                                          string xml = Encoding.UTF8.GetString(frame._buff);
 
                                           XmlDocument doc = new XmlDocument();
                                           // A null resolver stops LoadXml from fetching external
                                           // DTDs or entities named in the received text.
                                           doc.XmlResolver = null;
-                                          doc.LoadXml(zBuff);
+                                          doc.LoadXml(xml);
 
                                           // Expects the root element to be tran; any other root
                                           // gives null and the resulting exception closes the

@@ -38,7 +38,7 @@ namespace Taldaria.Device
 
         private int _start;
         private int _len;
-        private int _mp;
+        private int _matched;
 
         private int _size;
 
@@ -49,7 +49,7 @@ namespace Taldaria.Device
             _start = 0;
             _len = 0;
             LineBreak = DEF_LINEBREAK;
-            _mp = 0;
+            _matched = 0;
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Taldaria.Device
                 _start = (_start + _len) % _size;
                 _len = 0;
             }
-            _mp = 0;
+            _matched = 0;
             return ret;
         }
 
@@ -85,11 +85,11 @@ namespace Taldaria.Device
             String str = read();
             _start = 0;
             _len = 0;
-            _mp = 0;
+            _matched = 0;
             return str;
         }
 
-        private void putChar1(char c)
+        private void storeChar(char c)
         {
             // More than 8192 chars without a line break throws.
             if (_len >= _size)
@@ -101,10 +101,10 @@ namespace Taldaria.Device
 
         private void putChar(char c)
         {
-            if (c == _lineBreak[_mp])
+            if (c == _lineBreak[_matched])
             {
-                ++_mp;
-                if (_mp == _lineBreak.Length)
+                ++_matched;
+                if (_matched == _lineBreak.Length)
                 {
                     String line = read();
                     if(LineEvent!=null)
@@ -116,17 +116,17 @@ namespace Taldaria.Device
                 // A partial break match followed by a different char is not a break. The matched
                 // chars go back into the text, e.g. "\rX" stores "\rX", and the char is tried again
                 // as the start of a break, so "\r\r\n" stores "\r" and ends the line.
-                if (_mp != 0)
+                if (_matched != 0)
                 {
-                    for (int i = 0; i < _mp; ++i)
+                    for (int i = 0; i < _matched; ++i)
                     {
-                        putChar1(_lineBreak[i]);
+                        storeChar(_lineBreak[i]);
                     }
-                    _mp = 0;
+                    _matched = 0;
                     putChar(c);
                     return;
                 }
-                putChar1(c);
+                storeChar(c);
             }
         }
 
