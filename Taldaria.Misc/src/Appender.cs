@@ -92,8 +92,7 @@ namespace Taldaria.Misc
         public static Level getLevelByName(String level)
         {
             // Matching ignores case; unknown names throw Exp.
-            String lev = level.ToUpper();
-            switch (lev)
+            switch (level.ToUpper())
             {
                 case "DEBUG":
                     return Level.DEBUG;

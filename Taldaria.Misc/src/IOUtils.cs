@@ -39,19 +39,19 @@ namespace Taldaria.Misc
                 // prints "1.50KB".
                 if (finfo.Length > SIZE_T)
                 {
-                    fzsize = string.Format("{0:F2}TB", size / (double)SIZE_T);
+                    fzsize = string.Format("{0:F2}TB", size / SIZE_T);
                 }
                 else if (finfo.Length > SIZE_G)
                 {
-                    fzsize = string.Format("{0:F2}GB", size / (double)SIZE_G);
+                    fzsize = string.Format("{0:F2}GB", size / SIZE_G);
                 }
                 else if (finfo.Length > SIZE_M)
                 {
-                    fzsize = string.Format("{0:F2}MB", size / (double)SIZE_M);
+                    fzsize = string.Format("{0:F2}MB", size / SIZE_M);
                 }
                 else if (finfo.Length > SIZE_K)
                 {
-                    fzsize = string.Format("{0:F2}KB", size / (double)SIZE_K);
+                    fzsize = string.Format("{0:F2}KB", size / SIZE_K);
                 }
                 else
                 {

@@ -20,8 +20,7 @@ namespace Taldaria.Misc
 
         public static XmlElement getElemEx(XmlNode doc, string path)
         {
-            XmlElement elem = (XmlElement) doc.SelectSingleNode(path);
-            return elem;
+            return (XmlElement) doc.SelectSingleNode(path);
         }
 
         //在子元素中寻找属性value的元素
