@@ -47,8 +47,7 @@ public partial class FormMain : Form {
         // Reading Handle here creates the window, so the handle exists before the device can raise
         // PropChanged.
         _handle = Handle;
-        CallDev cd = ClientConfig.DEFAULT.CallDev;
-        cd.PropChanged += new PropChangeHandler(procCallNum1);
+        ClientConfig.DEFAULT.CallDev.PropChanged += new PropChangeHandler(procCallNum1);
 
 	    // getConfig must return non-null here; any value other than "false" shows the init page.
 	    string show=ClientConfig.DEFAULT.getConfig("init.show");
@@ -61,7 +60,7 @@ public partial class FormMain : Form {
         if(ClientConfig.DEFAULT.getConfig("server.keepalive").Equals("true")) {
 		    // The thread is created as a foreground thread, so it keeps running until
 		    // Form1_FormClosed aborts it.
-		    _threadPing=new Thread(new ThreadStart(this.tm1_Tick));
+		    _threadPing=new Thread(new ThreadStart(this.pingLoop));
 		    _threadPing.Start();
         }
     }
@@ -71,7 +70,7 @@ public partial class FormMain : Form {
     /// minutes) and stops only when it is aborted at close. A failed ping is logged and does not
     /// end the loop.
     /// </summary>
-    private void tm1_Tick() {
+    private void pingLoop() {
         ClientComm cm = ClientCtx.DEFAULT.CliComm;
         while(true) {
             try {

@@ -61,7 +61,7 @@ namespace wmclient
                 {
                     return 0;
                 }
-                return decimal.Parse(val); ;
+                return decimal.Parse(val);
             }
             catch (Exception)
             {
@@ -292,16 +292,16 @@ namespace wmclient
         public void saveLog( String type, String code )
         {
             DataTable cash = ModelCashe.DEFAULT.newTable("cash_line");
-            DataRow view = cash.NewRow();
-            DataFuns.InitDataRow(view);
-            view["amt_ys"] = this.amtYS;
-            view["amt_ss"] = this.amtSS;
-            view["amt_sk"] = this.amtSK;
-            view["amt_zk"] = this.amtZK;
-            view["amt_zl"] = this.amtZL;
-            view["bill_type"] = type;
-            view["bill_code"] = code;
-            cash.Rows.Add(view);
+            DataRow row = cash.NewRow();
+            DataFuns.InitDataRow(row);
+            row["amt_ys"] = this.amtYS;
+            row["amt_ss"] = this.amtSS;
+            row["amt_sk"] = this.amtSK;
+            row["amt_zk"] = this.amtZK;
+            row["amt_zl"] = this.amtZL;
+            row["bill_type"] = type;
+            row["bill_code"] = code;
+            cash.Rows.Add(row);
             TrPackage pg = new TrPackage("cash_line", "insert");
             pg.TranDataSet.Tables.Add(cash);
             ClientCtx.DEFAULT.CliComm.callTran(pg);
@@ -314,11 +314,11 @@ namespace wmclient
         public void invalidLog(String type, String code)
         {
             DataTable cash = ModelCashe.DEFAULT.newTable("cash_line");
-            DataRow view = cash.NewRow();
-            DataFuns.InitDataRow(view);
-            view["bill_type"] = type;
-            view["bill_code"] = code;
-            cash.Rows.Add(view);
+            DataRow row = cash.NewRow();
+            DataFuns.InitDataRow(row);
+            row["bill_type"] = type;
+            row["bill_code"] = code;
+            cash.Rows.Add(row);
             TrPackage pg = new TrPackage("cash_line", "invalid");
             pg.TranDataSet.Tables.Add(cash);
             ClientCtx.DEFAULT.CliComm.callTran(pg);

@@ -34,7 +34,7 @@ namespace wmclient
 
         public override void ShowForm()
         {
-            TextLayout ayout = new TextLayout(14, 24, 2);
+            TextLayout layout = new TextLayout(14, 24, 2);
 
             //init gb
             _groupInit = new GroupBox();
@@ -72,17 +72,17 @@ namespace wmclient
 
             // Controls share one TextLayout grid (14 by 24 with spacing 2), so positions here are
             // row and column cells rather than pixels.
-            ayout.LayoutCtrl(_chkNoNext, 4, 17, 8);            
-            ayout.LayoutCtrl(_groupInit, 1,2,32,8);
+            layout.LayoutCtrl(_chkNoNext, 4, 17, 8);            
+            layout.LayoutCtrl(_groupInit, 1,2,32,8);
 
-            ayout.LayoutCtrl(_btnUnit, 2, 4,10);
-            ayout.LayoutCtrl(_btnFoodType, 3, 4,10);
-            ayout.LayoutCtrl(_btnMenu, 4, 4,10);
-            ayout.LayoutCtrl(_btnRemark, 5, 4,10);
-            ayout.LayoutCtrl(_btnCustType, 6, 4,10);
-            ayout.LayoutCtrl(_btnPrtSetup, 7, 4,10);
+            layout.LayoutCtrl(_btnUnit, 2, 4,10);
+            layout.LayoutCtrl(_btnFoodType, 3, 4,10);
+            layout.LayoutCtrl(_btnMenu, 4, 4,10);
+            layout.LayoutCtrl(_btnRemark, 5, 4,10);
+            layout.LayoutCtrl(_btnCustType, 6, 4,10);
+            layout.LayoutCtrl(_btnPrtSetup, 7, 4,10);
 
-            ayout.LayoutCtrl(_picStream, 10,2, 35,15);
+            layout.LayoutCtrl(_picStream, 10,2, 35,15);
 
             AutoScroll = true;
 
@@ -127,9 +127,7 @@ namespace wmclient
         /// </summary>
         private void _chkNoNext_CheckedChanged(object sender, EventArgs e)
         {
-            ClientConfig config = ClientConfig.DEFAULT;
-
-            config.setConfig("init.show", _chkNoNext.Checked ? "false" : "true");
+            ClientConfig.DEFAULT.setConfig("init.show", _chkNoNext.Checked ? "false" : "true");
         }
 
         /// <summary>

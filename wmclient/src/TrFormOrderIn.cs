@@ -185,8 +185,8 @@ namespace wmclient
             TextPrint pt = new TextPrint(sw);
             try
             {
-                DataRow view = ((DataRowView)orderSrc.Current).Row;
-                pt.PrintFmt(prtTable, "head", view);
+                DataRow rowOrder = ((DataRowView)orderSrc.Current).Row;
+                pt.PrintFmt(prtTable, "head", rowOrder);
                 TrGridChild chd = this._childGrids["ino_item"];
                 // Reloads the item lines so the body section prints the current order's items.
                 chd.refreshData();
@@ -195,7 +195,7 @@ namespace wmclient
                 {
                     pt.PrintFmt(prtTable, "body", item);
                 }
-                pt.PrintFmt(prtTable, "tail", view);
+                pt.PrintFmt(prtTable, "tail", rowOrder);
             }
             finally
             {
