@@ -23,7 +23,7 @@ namespace Taldaria.Tests
     static class TestEnv
     {
         // Suffix that keeps the codes of one run apart from earlier runs' rows.
-        public static readonly string RUN = (DateTime.Now.Ticks / 10000 % 100000000).ToString("00000000");
+        public static readonly string RUN = (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond % 100000000).ToString("00000000");
 
         public static int Port
         {

@@ -509,9 +509,8 @@ namespace wmserver
                 List<string> ps = new List<string>();
                 for (int i = 0; i < vals.Count; i++)
                     ps.Add("@p" + i);
-                object id = db.Scalar("insert into " + t.Name + " (" + String.Join(", ", names) + ") values (" + String.Join(", ", ps)
+                return db.Scalar("insert into " + t.Name + " (" + String.Join(", ", names) + ") values (" + String.Join(", ", ps)
                     + ") returning " + t.Key, vals.ToArray());
-                return id;
             }
             List<string> sets = new List<string>();
             for (int i = 0; i < names.Count; i++)
