@@ -161,8 +161,7 @@ namespace wmclient {
       layout.LayoutCtrl(_lblRemark, 3, 1, 5, 0, 2);
       layout.LayoutCtrl(_edtRemark, 3, 6, 25, 0, 2);
 
-      DataView squeType = TrForm2.crtSeleView(_dsfmt, "sel_cust_type");
-      _comboType.DataSource = squeType;
+      _comboType.DataSource = TrForm2.crtSeleView(_dsfmt, "sel_cust_type");
       _comboType.ValueMember = "item_code";
       _comboType.DisplayMember = "item_name";
       // DropDownList keeps the type limited to the sel_cust_type entries.

@@ -189,8 +189,8 @@ namespace Taldaria.Comm
             keyelem.InnerText = sbkeys.ToString();
 
             //行标签
-            XmlElement rseslem = elem.OwnerDocument.CreateElement(ROWS);
-            elem.AppendChild(rseslem);
+            XmlElement rselem = elem.OwnerDocument.CreateElement(ROWS);
+            elem.AppendChild(rselem);
             //输出所有行
             foreach (DataRow row in tb.Rows)
             {
@@ -201,8 +201,8 @@ namespace Taldaria.Comm
                     case DataRowState.Modified:
                     case DataRowState.Deleted:
                         // 定义行标签
-                        XmlElement relem = rseslem.OwnerDocument.CreateElement(ROW);
-                        rseslem.AppendChild(relem);
+                        XmlElement relem = rselem.OwnerDocument.CreateElement(ROW);
+                        rselem.AppendChild(relem);
                         //行状态属性
                         relem.SetAttribute(STATE, row.RowState.ToString());
 
@@ -325,9 +325,9 @@ namespace Taldaria.Comm
             // Key constraints wait for EndLoadData, after the row states are set, so a deleted
             // row and a new row with the same key can both be read.
             tb.BeginLoadData();
-            XmlElement rseselem = (XmlElement)elem.SelectSingleNode(ROWS);
+            XmlElement rselem = (XmlElement)elem.SelectSingleNode(ROWS);
             int rsc = 0;
-            XmlNodeList rlist = rseselem.SelectNodes(ROW);
+            XmlNodeList rlist = rselem.SelectNodes(ROW);
             foreach (XmlElement relem in rlist)
             {
                 //创建新行
