@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using Taldaria.Client;
 using Taldaria.Comm;
-using Taldaria.Device;
 using Taldaria.CustControls;
 using Taldaria.CustControls.KRBTabControl;
 using Taldaria.Misc;
